@@ -1,0 +1,8 @@
+namespace WCoreWS.Models;
+
+public enum MDifficulty
+{
+    Facile,
+    Moyen,
+    Difficile,
+}

@@ -1,0 +1,9 @@
+namespace WCoreWS.Models
+{
+    public enum NavType
+    {
+        VOR,
+        NDB,
+        WPT
+    }
+}

@@ -1,0 +1,1069 @@
+using PrilaVex;
+using LockheedMartin.Prepar3D.SimConnect;
+using GeoCoordinatePortable;
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using System.Timers;
+using System.Linq;
+using System.IO;
+using System.Threading;
+
+
+namespace CP3D
+{
+  public class SimConnectP3D : IBaseSimConnectWrapper, IFlightShareTraffic
+  {
+    public SimConnectP3D()
+    {
+    }
+
+    private IntPtr wHandle;
+    private const int WM_USER_SIMCONNECT = 0x0402;
+    private SimConnect simconnect = null;
+    private System.Timers.Timer Timer1;
+    private SimData _curData;
+    public event EventHandler<FSEventArgs> RaiseFSEvent;
+
+    enum hSimconnect { group1 }
+    bool isFirstData = true;
+    bool flightLoaded;
+    private string requestFlightPath = "";
+    private uint LastAIaircraftId;
+    private uint lastPauseState;
+    public uint AiID;
+    public SimData Current { get { return _curData; } }
+
+    //Open Connection
+    public string Connect()
+    {
+      // Returns "OK" on success, "KO:sim" if no client object was made, or the COM error text when
+      // the simulator cannot be reached.
+      string ret = "KO";
+      
+      try
+      {
+        // SetWindowHandle must run first. SimConnect posts WM_USER_SIMCONNECT to that window, and
+        // the window must then call ReceiveSimConnectMessage so the handlers below fire.
+        simconnect = new SimConnect("CP3D", wHandle, WM_USER_SIMCONNECT, null, 0);
+        if (simconnect == null)
+        {
+          return "KO:sim";
+        }
+
+        _curData = new SimData(SimType.P3D);
+        initDataRequest();
+
+        // The poll timer is created but not started. Start must be called after a successful
+        // Connect, and Start or Stop before Connect would hit a null timer.
+        Timer1 = new System.Timers.Timer(1000);
+        Timer1.Elapsed += new ElapsedEventHandler(timer1_Tick);
+        ret = "OK";
+      }
+      catch (COMException ee)
+      {
+        ret = ee.Message;
+      }
+
+      return ret;
+    }
+    public void Start()
+    {
+      Timer1.Start();
+    }
+    public void Stop()
+    {
+      Timer1.Stop();
+    }
+    public int GetUserSimConnectWinEvent()
+    {
+      return WM_USER_SIMCONNECT;
+    }
+    public void ReceiveSimConnectMessage()
+    {
+      try
+      {
+        simconnect.ReceiveMessage();
+      }
+      catch
+      {
+      }
+    }
+    public void SetWindowHandle(IntPtr _hWnd)
+    {
+      wHandle = _hWnd;
+    }
+    public void Disconnect()
+    {
+      try
+      {
+        if (simconnect != null)
+        {
+          Timer1.Stop();
+          /// Unsubscribe from sim events
+          simconnect.OnRecvEventFrame -= simconnect_OnRecvSysEventFame;
+          simconnect.OnRecvOpen -= new SimConnect.RecvOpenEventHandler(simconnect_OnRecvOpen);
+          simconnect.OnRecvQuit -= new SimConnect.RecvQuitEventHandler(simconnect_OnRecvQuit);
+          simconnect.OnRecvException -= new SimConnect.RecvExceptionEventHandler(simconnect_OnRecvException);
+          simconnect.OnRecvSimobjectDataBytype -= new SimConnect.RecvSimobjectDataBytypeEventHandler(simconnect_OnRecvSimobjectDataBytype);
+          simconnect.OnRecvSystemState -= new SimConnect.RecvSystemStateEventHandler(simconnect_OnRecvSysEvent);
+          simconnect.OnRecvEvent -= new SimConnect.RecvEventEventHandler(simconnect_OnRecvEvent);
+
+          simconnect.Dispose();
+          simconnect = null;
+
+        }
+      }
+      catch
+      {
+      }
+    }
+
+    public void initDataRequest()
+    {
+      try
+      {
+        simconnect.OnRecvOpen += new SimConnect.RecvOpenEventHandler(simconnect_OnRecvOpen);
+        simconnect.OnRecvQuit += new SimConnect.RecvQuitEventHandler(simconnect_OnRecvQuit);
+        simconnect.OnRecvException += new SimConnect.RecvExceptionEventHandler(simconnect_OnRecvException);
+        // Fields are added in Order because SimConnect packs them in definition order, and that
+        // order must match the field layout of the StSim/StPlane structs they are read into.
+        foreach (SimVarDef d in _curData.VarDefs.OrderBy(x=>x.Order))
+        {
+          simconnect.AddToDataDefinition(d.Def, d.Name, d.Unit, d.FSType, 0, SimConnect.SIMCONNECT_UNUSED);
+        }
+
+
+        // The INITPOSITION definition is reused by MoveTrafficAircraft to reposition traffic
+        // objects.
+        simconnect.AddToDataDefinition(DEFINITIONS.IniPosition, "Initial Position", "", SIMCONNECT_DATATYPE.INITPOSITION, 0, SimConnect.SIMCONNECT_UNUSED);
+        // These seven fields must stay in the same order as PositionData, which MovePlane writes
+        // in one block.
+        simconnect.AddToDataDefinition(DEFINITIONS.Position, "Plane Latitude", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITIONS.Position, "Plane Longitude", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITIONS.Position, "PLANE ALTITUDE", "meters", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITIONS.Position, "Plane Pitch Degrees", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITIONS.Position, "Plane Bank Degrees", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITIONS.Position, "Plane Heading Degrees True", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITIONS.Position, "GROUND VELOCITY", "Knots", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+
+        simconnect.RegisterDataDefineStruct<StSim>(DEFINITIONS.Struct1);
+        simconnect.RegisterDataDefineStruct<StPlane>(DEFINITIONS.Struct2);
+
+        /// catch a simobject data request
+        simconnect.OnRecvSimobjectDataBytype += new SimConnect.RecvSimobjectDataBytypeEventHandler(simconnect_OnRecvSimobjectDataBytype);
+        simconnect.OnRecvSimobjectData += new SimConnect.RecvSimobjectDataEventHandler(simconnect_OnRecvSimobjectData);
+
+        simconnect.OnRecvEvent += new SimConnect.RecvEventEventHandler(simconnect_OnRecvEvent);
+        simconnect.OnRecvEventFrame += simconnect_OnRecvSysEventFame;
+        simconnect.OnRecvAssignedObjectId += simconnect_OnRecvAssignedObjectId;
+
+
+        simconnect.OnRecvSystemState += new SimConnect.RecvSystemStateEventHandler(simconnect_OnRecvSysEvent);
+        // Asks for the loaded aircraft file path. The reply sets PlaneAirPath and isFullLoaded in
+        // simconnect_OnRecvSysEvent.
+        simconnect.RequestSystemState(DATA_REQUESTS.PLANEPath, "AircraftLoaded");
+
+        simconnect.AddClientEventToNotificationGroup(hSimconnect.group1, EVENTS.RATE_RESET, false);
+        simconnect.MapClientEventToSimEvent(EVENTS.RATE_DECREASE, "SIM_RATE_DECR");
+        simconnect.AddClientEventToNotificationGroup(hSimconnect.group1, EVENTS.RATE_DECREASE, false);
+        simconnect.MapClientEventToSimEvent(EVENTS.RATE_INCREASE, "SIM_RATE_INCR");
+        simconnect.AddClientEventToNotificationGroup(hSimconnect.group1, EVENTS.RATE_INCREASE, false);
+        simconnect.SetNotificationGroupPriority(hSimconnect.group1, SimConnect.SIMCONNECT_GROUP_PRIORITY_HIGHEST);
+        simconnect.MapClientEventToSimEvent(EVENTS.PAUSE_ON, "PAUSE_ON");
+        simconnect.MapClientEventToSimEvent(EVENTS.PAUSE_OFF, "PAUSE_OFF");
+
+        simconnect.AddToDataDefinition(DEFINITION.Refresh, "Plane Heading Degrees True", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITION.Refresh, "Pushback State", "Enum", SIMCONNECT_DATATYPE.INT32, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITION.Refresh, "Brake Parking Position", "Bool", SIMCONNECT_DATATYPE.INT32, 0, SimConnect.SIMCONNECT_UNUSED);
+
+        simconnect.AddToDataDefinition(DEFINITION.PushBackWait, "Pushback Wait", "Bool", SIMCONNECT_DATATYPE.INT32, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITION.BodyVelocityX, "Velocity Body X", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITION.BodyVelocityY, "Velocity Body Y", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITION.BodyVelocityZ, "Velocity Body Z", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+
+        simconnect.AddToDataDefinition(DEFINITION.BodyRotationVelocityX, "Rotation Velocity Body X", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITION.BodyRotationVelocityY, "Rotation Velocity Body Y", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITION.BodyRotationVelocityZ, "Rotation Velocity Body Z", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+
+
+        // Twenty exit slots fill one ExitDataStruct, so this count and the struct size must change
+        // together.
+        for (uint i = 0; i < 20; i++)
+        {
+          simconnect.AddToDataDefinition(DEFINITION.ExitData, string.Format("Exit Type:{0}", i), "Enum", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        }
+        for (uint i = 0; i < 20; i++)
+        {
+          simconnect.AddToDataDefinition(DEFINITION.OpenExit, string.Format("Exit Open:{0}", i), "percent over 100", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        }
+
+        simconnect.RegisterDataDefineStruct<RefreshDataStruct>(DEFINITION.Refresh);
+        simconnect.RegisterDataDefineStruct<ExitDataStruct>(DEFINITION.ExitData);
+        simconnect.RegisterDataDefineStruct<ExitDataStruct>(DEFINITION.OpenExit);
+
+        simconnect.RegisterDataDefineStruct<int>(DEFINITION.PushBackWait);
+        simconnect.RegisterDataDefineStruct<double>(DEFINITION.BodyVelocityX);
+        simconnect.RegisterDataDefineStruct<double>(DEFINITION.BodyVelocityY);
+        simconnect.RegisterDataDefineStruct<double>(DEFINITION.BodyVelocityZ);
+        simconnect.RegisterDataDefineStruct<double>(DEFINITION.BodyRotationVelocityX);
+        simconnect.RegisterDataDefineStruct<double>(DEFINITION.BodyRotationVelocityY);
+        simconnect.RegisterDataDefineStruct<double>(DEFINITION.BodyRotationVelocityZ);
+
+        simconnect.MapClientEventToSimEvent(TEvents.PUSHBACK, "TOGGLE_PUSHBACK");
+        simconnect.MapClientEventToSimEvent(TEvents.JETWAY, "TOGGLE_JETWAY");
+        simconnect.MapClientEventToSimEvent(TEvents.EXIT, "TOGGLE_AIRCRAFT_EXIT");
+        simconnect.MapClientEventToSimEvent(TEvents.PARKBREAK, "PARKING_BRAKES");
+        simconnect.MapClientEventToSimEvent(TEvents.MARSHAL, "TOGGLE_RAMPTRUCK");
+        simconnect.MapClientEventToSimEvent(TEvents.TUGHDG, "KEY_TUG_HEADING");
+        simconnect.MapClientEventToSimEvent(TEvents.FUEL, "REQUEST_FUEL_KEY");
+        simconnect.MapClientEventToSimEvent(TEvents.LUGGAGE, "REQUEST_LUGGAGE");
+        simconnect.MapClientEventToSimEvent(TEvents.POWER, "REQUEST_POWER_SUPPLY");
+        simconnect.MapClientEventToSimEvent(TEvents.CATERING, "REQUEST_CATERING");
+
+        // With the CHANGED flag, data arrives only when a value differs from the last report,
+        // checked at most once a second.
+        simconnect.RequestDataOnSimObject(DATA_REQUESTS.RefreshData, DEFINITION.Refresh, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
+        simconnect.RequestDataOnSimObject(DATA_REQUESTS.ExitData, DEFINITION.ExitData, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
+        simconnect.RequestDataOnSimObject(DATA_REQUESTS.OpenExit, DEFINITION.OpenExit, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
+
+
+        // Every extra event in the SimData table is mapped and put in Group0, so those events
+        // reach simconnect_OnRecvEvent.
+        foreach (Enum x in _curData.Events.Keys)
+        {
+          simconnect.MapClientEventToSimEvent(x, _curData.Events[x]);
+          simconnect.AddClientEventToNotificationGroup(NOTIFICATION_GROUPS.Group0, x, false);
+        }
+        simconnect.SetNotificationGroupPriority(NOTIFICATION_GROUPS.Group0, SimConnect.SIMCONNECT_GROUP_PRIORITY_HIGHEST);
+        subscribeToSystemEvent();
+
+      }
+      catch (COMException)
+      {
+      }
+    }
+
+    void subscribeToSystemEvent()
+    {
+      simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.AIRCRAFT_LOADED, "AircraftLoaded");
+      simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.SIM, "SimStart");
+      simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.SIM_STOP, "SimStop");
+      simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.FLIGHT_LOADED, "FlightLoaded");
+      simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.FLIGHT_SAVED, "FlightSaved");
+
+      simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.PAUSE, "Pause");
+
+      simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.FRAME, "FRAME");
+
+      // Set initial state of some events
+
+      simconnect.SetSystemEventState(SYSTEMEVENTS.SIM, SIMCONNECT_STATE.OFF);
+      simconnect.SetSystemEventState(SYSTEMEVENTS.SIM_STOP, SIMCONNECT_STATE.OFF);
+      simconnect.SetSystemEventState(SYSTEMEVENTS.AIRCRAFT_LOADED, SIMCONNECT_STATE.OFF);
+      simconnect.SetSystemEventState(SYSTEMEVENTS.FLIGHT_LOADED, SIMCONNECT_STATE.OFF);
+      simconnect.SetSystemEventState(SYSTEMEVENTS.FLIGHT_SAVED, SIMCONNECT_STATE.OFF);
+      // FRAME stays on so each frame updates SimulationRate. The other system events start off.
+      simconnect.SetSystemEventState(SYSTEMEVENTS.FRAME, SIMCONNECT_STATE.ON); 
+    }
+
+    protected virtual void OnRaiseCustomEvent(FSEventArgs e)
+    {
+      // The handler is copied first, so a subscriber removed on another thread between the check
+      // and the call does not cause a null call.
+      var raiseEvent = RaiseFSEvent;
+      // Raise the event in a thread-safe manner using the ?. operator.
+      raiseEvent?.Invoke(this, e);
+    }
+    void simconnect_OnRecvSysEventFame(SimConnect sender, SIMCONNECT_RECV_EVENT_FRAME recEvent)
+    {
+      // The frame rate is cut to an int, so a 0.5x rate is stored as 0 and a 1.5x rate as 1.
+      _curData.SimulationRate = (int)recEvent.fSimSpeed;
+    }
+
+    void simconnect_OnRecvSysEvent(SimConnect sender, SIMCONNECT_RECV_SYSTEM_STATE recEvent)
+    {
+      switch (recEvent.dwRequestID)
+      {
+        case (uint)DATA_REQUESTS.PLANEPath:
+          _curData.PlaneAirPath = recEvent.szString;
+          FileInfo di = new FileInfo(_curData.PlaneAirPath);
+          // aircraft.cfg is taken to sit in the same folder as the reported aircraft file.
+          // InitPayload and GetPlaneEditor read it from there.
+          _curData.PlaneAirData = di.Directory.FullName + "\\aircraft.cfg";
+          _curData.isFullLoaded = true;
+          break;
+        case (uint)DATA_REQUESTS.FRAME:
+          break;
+        case (uint)DATA_REQUESTS.FLIGHTPath:
+          // Only a reply that matches the path passed to LoadFlight marks the flight as loaded.
+          // The timer asks for this path every tick.
+          if (recEvent.szString == requestFlightPath)
+          {
+            flightLoaded = true;
+          }
+          break;
+      }
+    }
+
+    void simconnect_OnRecvEvent(SimConnect sender, SIMCONNECT_RECV_EVENT recEvent)
+    {
+      switch ((EVENTS)recEvent.uEventID)
+      {
+        case EVENTS.FlightSaved:
+          RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.FlightSaved, ""));
+          break;
+        case EVENTS.FlightLoaded:
+          flightLoaded = true;
+          break;
+        case EVENTS.PauseState:
+          // The event fires only when the pause value changes, so repeats of the same state raise
+          // nothing.
+          if (recEvent.dwData != lastPauseState)
+          {
+            lastPauseState = recEvent.dwData;
+            if (recEvent.dwData == 1)
+              RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.PauseON, ""));
+            else if (recEvent.dwData == 2)
+              RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.PausePosition, ""));
+            else
+              RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.PauseOFF, ""));
+          }
+          break;
+      }
+    }
+
+    public void WriteDateAndTime(DateTime utc)
+    {
+      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, RTEvents.YEAR, (uint)utc.Year, NOTIF_GROUP.GRP0, 0);
+      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, RTEvents.DOY, (uint)utc.DayOfYear, NOTIF_GROUP.GRP1, 0);
+      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, RTEvents.HOUR, (uint)utc.Hour, NOTIF_GROUP.GRP2, 0);
+      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, RTEvents.MINUTE, (uint)utc.Minute, NOTIF_GROUP.GRP3, 0);
+    }
+
+    public void WriteMessage(string message, MessageTypeEnum type = MessageTypeEnum.GREEN, short seconds = 5)
+    {
+
+      try
+      {
+        // Messages are cut to 128 characters before being shown.
+        message = message.Substring(0, Math.Min(message.Length, 128));
+        SIMCONNECT_TEXT_TYPE stype = SIMCONNECT_TEXT_TYPE.PRINT_BLACK;
+        switch (type)
+        {
+          case MessageTypeEnum.GREEN: stype = SIMCONNECT_TEXT_TYPE.PRINT_BLUE; break;
+          case MessageTypeEnum.RED: stype = SIMCONNECT_TEXT_TYPE.PRINT_GREEN; break;
+          case MessageTypeEnum.YELLOW: stype = SIMCONNECT_TEXT_TYPE.PRINT_YELLOW; break;
+          case MessageTypeEnum.BLACK: stype = SIMCONNECT_TEXT_TYPE.PRINT_RED; break;
+        }
+        if (simconnect != null)
+          simconnect.Text(stype, seconds, DEFINITION.Def7, message);
+      }
+      catch (Exception)
+      {
+      }
+    }
+
+    void simconnect_OnRecvOpen(SimConnect sender, SIMCONNECT_RECV_OPEN data)
+    {
+    }
+    void simconnect_OnRecvQuit(SimConnect sender, SIMCONNECT_RECV data)
+    {
+      // Listeners are told before Disconnect drops the connection and stops the timer.
+      RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.MSFSQuit, "quit"));
+      Disconnect();
+    }
+    void simconnect_OnRecvException(SimConnect sender, SIMCONNECT_RECV_EXCEPTION data)
+    {
+    }
+
+    void simconnect_OnRecvSimobjectData(SimConnect sender, SIMCONNECT_RECV_SIMOBJECT_DATA recEvent)
+    {
+      ReceiveData((DATA_REQUESTS)recEvent.dwRequestID, recEvent);
+    }
+
+    void simconnect_OnRecvSimobjectDataBytype(SimConnect sender, SIMCONNECT_RECV_SIMOBJECT_DATA_BYTYPE data)
+    {
+      // A copy of the old state is kept so that changes since the last poll can be found.
+      StSim oldSim = _curData.Sim;
+      switch ((DATA_REQUESTS)data.dwRequestID)
+      {
+        case DATA_REQUESTS.REQUEST_1:
+          _curData.Sim = (StSim)data.dwData[0];
+          // A new aircraft name means a new aircraft. The path is asked for again, and isFirstData
+          // is reset so its payload stations are set up again.
+          if (_curData.Sim.PlaneName != oldSim.PlaneName)
+          {
+            simconnect.RequestSystemState(DATA_REQUESTS.PLANEPath, "AircraftLoaded");
+            _curData.AircraftName2 = _curData.Sim.PlaneName;
+            isFirstData = true;
+            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Loading, _curData.Sim.PlaneName));
+            _curData.PlaneEditor = GetPlaneEditor();
+          }
+
+          // Payload definitions are built once per aircraft, and only after the sim reports a
+          // nonzero station count.
+          if (isFirstData && _curData.Sim.PayloadStationCount != 0)
+          {
+            InitPayload(_curData.Sim.PayloadStationCount);
+            isFirstData = false;
+          }
+
+          // Only the change to a nonzero crash flag counts. The link is closed before listeners
+          // are told, and return skips the rest of the update.
+          if (_curData.Sim.CrashFlag != oldSim.CrashFlag && _curData.Sim.CrashFlag != 0)
+          {
+            Disconnect();
+            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.CrashDetected, _curData.Sim.CrashFlag));
+            return;
+          }
+
+          // Only the switch into slew counts, handled the same way as a crash.
+          if ((_curData.Sim.isSlewActive != oldSim.isSlewActive) && _curData.Sim.isSlewActive)
+          {
+            Disconnect();
+            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.SlewDetected, _curData.Sim.isSlewActive));
+            return;
+          }
+
+          // The rate from the frame event is copied into Sim so it can be compared with the
+          // previous poll.
+          _curData.Sim.SimulationRate = _curData.SimulationRate;
+          if (_curData.Sim.SimulationRate != oldSim.SimulationRate)
+          {
+            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.SimRateChange, _curData.Sim.SimulationRate));
+          }
+          break;
+        case DATA_REQUESTS.REQUEST_2:
+          _curData.Plane = (StPlane)data.dwData[0];
+          // Vertical speed per minute comes from the per-second world Y velocity. For example, 10
+          // per second gives 600.
+          _curData.Plane.Vs = _curData.Plane.VelocityWorldY * 60;
+          break;
+        case DATA_REQUESTS.REQUEST_AUTOPILOT:
+          _curData.AutoPilot = (StAutoPilot)data.dwData[0];
+          break;
+        case DATA_REQUESTS.REQUEST_3:
+          _curData.NavCom = (StNavCom)data.dwData[0];
+          // The transponder arrives as BCD. Writing it as hex digits and reading those back as
+          // decimal gives the dialed code, for example 0x1200 (4608) becomes 1200.
+          _curData.NavCom.Transponder = uint.Parse(_curData.NavCom.Transponder.ToString("X"));
+          break;
+        default:
+          if (data.dwRequestID >= (uint)DATA_REQUESTS.PAYLOADSTART)
+          {
+            // The payload station index is the request id minus PAYLOADSTART, one request per
+            // station.
+            uint index = data.dwRequestID - (uint)DATA_REQUESTS.PAYLOADSTART;
+            _curData.PayloadWeights[index] = (double)data.dwData[0];
+            _curData.Payloads.Where(x => x.Number == index).FirstOrDefault().Value = (double)data.dwData[0];
+          }
+          break;
+      }
+      // GForce is reset to 0 after every data message.
+      _curData.Plane.GForce = 0;
+    }
+
+    void timer1_Tick(object sender, ElapsedEventArgs e)
+    {
+      // Each tick asks again for the sim and plane snapshots of the user aircraft.
+      simconnect.RequestDataOnSimObjectType(DATA_REQUESTS.REQUEST_1, DEFINITIONS.Struct1, 0, SIMCONNECT_SIMOBJECT_TYPE.USER);
+      simconnect.RequestDataOnSimObjectType(DATA_REQUESTS.REQUEST_2, DEFINITIONS.Struct2, 0, SIMCONNECT_SIMOBJECT_TYPE.USER);
+      if (isFirstData == false)
+      {
+        // Payload requests start only after InitPayload has run, and stop at 20 stations.
+        for (int istation = 0; istation < _curData.Sim.PayloadStationCount; istation++)
+        {
+          if (istation > 19) break;
+          // Only stations still reading zero are asked for again, so stations that already have a
+          // weight are not polled.
+          if (_curData.PayloadWeights[istation] == 0)
+          {
+            simconnect.RequestDataOnSimObjectType((DATA_REQUESTS)300 + istation, (DEFINITIONS)300 + istation, 0, SIMCONNECT_SIMOBJECT_TYPE.USER);
+          }
+        }
+      }
+      simconnect.RequestSystemState(DATA_REQUESTS.FLIGHTPath, "FlightLoaded");
+    }
+
+
+    public bool SetData(Enum defid, double dvalue)
+    {
+      return true;
+    }
+    void InitPayload(int ns)
+    {
+      // At most 20 stations are handled. Definitions 300 to 319 and every array below use this
+      // limit.
+      ns = Math.Min(ns, 20);
+      for (int istation = 0; istation < ns; istation++)
+      {
+        simconnect.AddToDataDefinition((DEFINITIONS)(300 + istation), "PAYLOAD STATION WEIGHT:" + (istation + 1).ToString(), "pounds", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.RegisterDataDefineStruct<Double>((DEFINITIONS)(300 + istation));
+        _curData.Payloads.Add(new Cpayload() { Number = istation });
+      }
+      // The weight and name arrays are sized to the capped count. SetPayload walks them by index.
+      _curData.PayloadWeights = new double[ns];
+      _curData.PayloadNames = new string[ns];
+      List<AircraftCfgData> list = AircraftCfg.FromFile(_curData.PlaneAirData);
+      int cnt = 0;
+      // Names are given to stations in order, skipping empty entries, so the nth non-empty
+      // station_name goes to station n-1.
+      foreach (var x in list.Where(x => x.Key.StartsWith("station_name")))
+      {
+        if (cnt > 19) break;
+        if (!string.IsNullOrEmpty(x.Value))
+        {
+          _curData.Payloads.Where(m => m.Number == cnt).FirstOrDefault().Name = x.Value.ToLower().Replace(" ", "");
+          _curData.PayloadNames[cnt] = x.Value.ToLower().Replace(" ", "");
+          cnt++;
+        }
+      }
+      cnt = 0;
+      foreach (var x in list.Where(x => x.Key.StartsWith("station_load")))
+      {
+        if (cnt > 19) break;
+        // The station index comes from the part of the key after the dot, so "station_load.3"
+        // gives 3.
+        int index = int.Parse(x.Key.Split('.')[1]);
+        string[] vals = x.Value.Split(',');
+        Cpayload pay = _curData.Payloads.Where(m => m.Number == index).FirstOrDefault();
+        if (pay != null)
+        {
+          // If there is no station_name, the last comma-separated field of the load line is used.
+          // The name is lowercased and its spaces removed before it is sorted into crew, pax or
+          // cargo by substring.
+          if (string.IsNullOrEmpty(pay.Name))
+            pay.Name = vals[vals.Length - 1].ToLower().Replace(" ", "");
+          if (pay.Name.Contains("ilot") || pay.Name.Contains("officer") || pay.Name.Contains("crew") || pay.Name.Contains("flighteng") || pay.Name.Contains("navigator") || pay.Name.Contains("captain"))
+            pay.Class = "crew";
+          else if (pay.Name.Contains("pax") || pay.Name.Contains("pass") || pay.Name.Contains("row") || pay.Name.Contains("class") || pay.Name.Contains("zone"))
+            pay.Class = "pax";
+          else
+            pay.Class = "cargo";
+          double val = 0;
+          // The first field is the weight. If it cannot be parsed, the initial value is 0.
+          double.TryParse(vals[0], out val);
+          pay.InitialValue = val;
+        }
+        // This overwrites PayloadNames in load-line order, so the names SetPayload matches come
+        // from station_load entries.
+        _curData.PayloadNames[cnt++] = vals[vals.Length - 1].ToLower().Replace(" ", "");
+      }
+      _curData.GetTanks();
+
+      /// prepare the set weight struct
+      SetupSetPayloadStruct(ns);
+    }
+    void SetupSetPayloadStruct(int ns)
+    {
+      for (int istation = 0; istation < ns; istation++)
+      {
+        int istationindex = istation + 1;
+        // Station weights are numbered from 1 in the sim, and are added in the same order as the
+        // FSSetPayloadStruct array.
+        simconnect.AddToDataDefinition(DEFINITIONS.SetPayload, "PAYLOAD STATION WEIGHT:" + istationindex.ToString(), "pounds", SIMCONNECT_DATATYPE.INT32, 0, SimConnect.SIMCONNECT_UNUSED);
+      }
+      simconnect.RegisterDataDefineStruct<FSSetPayloadStruct>(DEFINITIONS.SetPayload);
+    }
+
+    public string SetPayload(string stationname, double weight)
+    {
+      string ret = "KO";
+      try
+      {
+        FSSetPayloadStruct st = new FSSetPayloadStruct();
+        // One int per station, in the order SetupSetPayloadStruct defined. Weights are cut to
+        // whole pounds.
+        st.Payloads = new int[Current.PayloadWeights.Length];
+        double totalOtherWeight = 0;
+        for (int istation = 0; istation < Current.PayloadWeights.Length; istation++)
+        {
+          if (istation > 19) break;
+          if (Current.PayloadNames[istation] != stationname)
+          {
+            totalOtherWeight += Current.PayloadWeights[istation];
+            st.Payloads[istation] = (int)Current.PayloadWeights[istation];
+          }
+          else
+          {
+            totalOtherWeight += weight;
+            st.Payloads[istation] = (int)weight;
+          }
+        }
+
+        // The request is refused when fuel plus all payload goes over the maximum gross weight.
+        // For example, with a maximum of 10000, fuel of 3000 and payload of 8000, the margin is
+        // -1000, so "KO" is returned.
+        if ((Current.Sim.MaxGrossWeight - Current.Sim.FuelTotalQuantityWeight - totalOtherWeight) < 0) return "KO:Poids maxi.atteint";
+        simconnect.SetDataOnSimObject(DEFINITIONS.SetPayload, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_DATA_SET_FLAG.DEFAULT, st);
+        ret = "OK";
+      }
+      catch (Exception)
+      {
+
+      }
+
+      return ret;
+    }
+    public string SetFuel(double volume)
+    {
+      string ret = "KO";
+      try
+      {
+        ret = "OK";
+      }
+      catch (Exception ex)
+      {
+        ret = "KO:"+  ex.Message;        
+      }
+
+      return ret;
+    }
+
+    public string GetPlaneEditor()
+    {
+      string ret = "";
+      try
+      {
+        AircraftCfgData data = AircraftCfg.FromFile(_curData.PlaneAirData).Where(x => x.Key.StartsWith("ui_createdby")).FirstOrDefault();
+        if (data != null)
+        {
+          ret = data.Value.Trim();
+        }
+      }
+      catch (Exception)
+      {
+      }
+      return ret;
+    }
+
+    public void TransmitEvent(Enum group, Enum simevent)
+    {
+      // Object 0 is the user aircraft.
+      simconnect.TransmitClientEvent(0, simevent, 0, group, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+    }
+    public bool LoadWeatherTheme(string theme)
+    {
+      bool ret = false;
+      try
+      {
+        simconnect.WeatherSetModeTheme(theme);
+        ret = true;
+      }
+      catch (Exception)
+      {
+
+      }
+      return ret;
+    }
+    public bool SetSimulationRate(bool isMinus)
+    {
+      bool ret = false;
+      try
+      {
+        // Frame reports are paused while the rate events are sent, then turned back on.
+        simconnect.SetSystemEventState(SYSTEMEVENTS.FRAME, SIMCONNECT_STATE.OFF);
+        if (isMinus)
+        {
+          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.RATE_DECREASE, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
+        }
+        else
+        {
+          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.RATE_INCREASE, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
+        }
+        simconnect.SetSystemEventState(SYSTEMEVENTS.FRAME, SIMCONNECT_STATE.ON);
+        ret = true;
+      }
+      catch
+      {
+
+      }
+      return ret;
+    }
+    public bool SetSimulationRateNormal()
+    {
+      bool ret = false;
+      int cnt = 0;
+      try
+      {
+        simconnect.SetSystemEventState(SYSTEMEVENTS.FRAME, SIMCONNECT_STATE.OFF);
+        // Each RATE_DECREASE halves the rate, so the step count is log2 of the rate. For example,
+        // 8x takes 3 steps to reach 1x. Other values send nothing.
+        if (_curData.Sim.SimulationRate == 64)
+          cnt = 6;
+        else if (_curData.Sim.SimulationRate == 64)
+          cnt = 6;
+        else if (_curData.Sim.SimulationRate == 32)
+          cnt = 5;
+        else if (_curData.Sim.SimulationRate == 16)
+          cnt = 4;
+        else if (_curData.Sim.SimulationRate == 8)
+          cnt = 3;
+        else if (_curData.Sim.SimulationRate == 4)
+          cnt = 2;
+        else if (_curData.Sim.SimulationRate == 2)
+          cnt = 1;
+        for (int i = 0; i < cnt; i++)
+        {
+          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.RATE_DECREASE, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
+        }
+        simconnect.SetSystemEventState(SYSTEMEVENTS.FRAME, SIMCONNECT_STATE.ON);
+        ret = true;
+      }
+      catch (Exception)
+      {
+      }
+      return ret;
+    }
+
+    public void SetPause(bool isPause)
+    {
+      try
+      {
+        if (isPause)
+        {
+          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.PAUSE_ON, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+        }
+        else
+        {
+          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.PAUSE_OFF, 0, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+        }
+
+      }
+      catch (Exception)
+      {
+      }
+    }
+
+    void simconnect_OnRecvAssignedObjectId(SimConnect sender, SIMCONNECT_RECV_ASSIGNED_OBJECT_ID data)
+    {
+      // SPAWNOBJECT replies record the id that DespawnLastObject removes.
+      if (data.dwRequestID == (uint)DATA_REQUESTS.SPAWNOBJECT)
+      {
+        AiID = data.dwObjectID;
+        LastAIaircraftId = AiID;
+        return;
+      }
+      // Request ids of 1000 and above are traffic spawns. Their assigned ids are passed on through
+      // TrafficObjectAssigned.
+      if (data.dwRequestID >= 1000)
+      {
+        try
+        {
+          TrafficObjectAssigned?.Invoke(this, new TrafficObjectAssignedArgs { RequestId = data.dwRequestID, ObjectId = data.dwObjectID });
+        }
+        catch (Exception) { }
+      }
+    }
+
+    public event EventHandler<TrafficObjectAssignedArgs>? TrafficObjectAssigned;
+    private static readonly object simconnectLock = new object();
+
+    public bool SpawnTrafficAircraft(string title, string tailNumber, double lat, double lon,
+        double altFt, double pitch, double bank, double headingDeg,
+        double gsKts, bool onGround, uint reqId)
+    {
+      try
+      {
+        // Negative ground speed is clamped to 0, and the fractional part of the speed is dropped.
+        var initPos = new SIMCONNECT_DATA_INITPOSITION
+        {
+          Latitude = lat,
+          Longitude = lon,
+          Altitude = altFt,
+          Pitch = pitch,
+          Bank = bank,
+          Heading = headingDeg,
+          OnGround = onGround ? 1u : 0u,
+          Airspeed = (uint)Math.Max(0, gsKts)
+        };
+
+        // reqId is returned in the assigned-object reply, so callers must use values of 1000 or
+        // more for it to be passed on.
+        simconnect.AICreateNonATCAircraft(title, tailNumber, initPos, (DATA_REQUESTS)(int)reqId);
+        return true;
+      }
+      catch (Exception ex)
+      {
+        ErrorLog($"P3D/SpawnTraffic [{title}|{tailNumber}]", ex);
+        return false;
+      }
+    }
+
+
+    public bool MoveTrafficAircraft(uint objectId, TrafficInjectionData data)
+    {
+      try
+      {
+        var initPos = new SIMCONNECT_DATA_INITPOSITION
+        {
+          Latitude = data.Latitude,
+          Longitude = data.Longitude,
+          Altitude = data.Altitude,
+          Pitch = data.Pitch,
+          Bank = data.Bank,
+          Heading = data.Heading,
+          OnGround = (uint)data.OnGround,
+          Airspeed = 0
+        };
+        // This uses the INITPOSITION definition from initDataRequest. Airspeed 0 places the object
+        // without moving it forward.
+        simconnect.SetDataOnSimObject(DEFINITIONS.IniPosition, objectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, initPos);
+        return true;
+        
+      }
+      catch (Exception)
+      {
+        return false;
+      }
+    }
+
+    public void UpdateTrafficAircraftVelocity(uint objectId, TrafficVelocityData vel)
+    {
+    }
+    public void RemoveTrafficAircraft(uint objectId)
+    {
+      try
+      {
+        simconnect.AIRemoveObject(objectId, DATA_REQUESTS.REMOVEOBJECT);
+      }
+      catch (Exception)
+      {
+      }
+    }
+
+    public bool SpawnObject(Object2Spawn obj)
+    {
+      try
+      {
+        SIMCONNECT_DATA_INITPOSITION initPos = new SIMCONNECT_DATA_INITPOSITION()
+        {
+          Altitude = obj.Altitude,
+          Latitude = obj.Latitude,
+          Longitude = obj.Longitude,
+          Pitch = obj.Pitch,
+          Bank = obj.Bank,
+          Heading = obj.Heading,
+          OnGround = obj.OnGround,
+          Airspeed = obj.Airspeed
+        };
+        simconnect.AICreateSimulatedObject(obj.Title, initPos, DATA_REQUESTS.SPAWNOBJECT);
+      }
+      catch (Exception)
+      {
+      }
+      return true;
+    }
+    public bool DespawnLastObject()
+    {
+      bool ret = false;
+      try
+      {
+        // If nothing was spawned the id is 0, and the call counts as a success with nothing
+        // removed.
+        if (LastAIaircraftId != 0)
+        {
+          lock (simconnectLock)
+          {
+            simconnect.AIRemoveObject(LastAIaircraftId, DATA_REQUESTS.REMOVEOBJECT);
+            ret = true;
+          }
+        }
+        else
+          ret = true;
+      }
+      catch (Exception)
+      {
+      }
+      return ret;
+    }
+    public bool SetSOWaypoints(uint objectid, List<SpawnObjectWaypoint> wpts)
+    {
+      try
+      {
+        if (wpts != null)
+        {
+          // The list is copied into an object array so it is sent as a variable-length waypoint
+          // list.
+          simconnect.AddToDataDefinition(DEFINITIONS.AIWaypointList, "AI WAYPOINT LIST", "number", SIMCONNECT_DATATYPE.WAYPOINT, 0, SimConnect.SIMCONNECT_UNUSED);
+          SIMCONNECT_DATA_WAYPOINT[] taw = new SIMCONNECT_DATA_WAYPOINT[wpts.Count];
+          for (int i = 0; i < wpts.Count; i++)
+          {
+            if (i == 1)
+              taw[i].Flags = (uint)(SIMCONNECT_WAYPOINT_FLAGS.WRAP_TO_FIRST | SIMCONNECT_WAYPOINT_FLAGS.SPEED_REQUESTED);
+            else
+              taw[i].Flags = (uint)(SIMCONNECT_WAYPOINT_FLAGS.SPEED_REQUESTED);
+            taw[i].Altitude = wpts[i].Altitude;
+            taw[i].Latitude = wpts[i].Latitude;
+            taw[i].Longitude = wpts[i].Longitude;
+            taw[i].ktsSpeed = wpts[i].KtsSpeed;
+          }
+          object[] data = new object[taw.Length];
+          taw.CopyTo(data, 0);
+          simconnect.SetDataOnSimObject(DEFINITIONS.AIWaypointList, objectid, SIMCONNECT_DATA_SET_FLAG.DEFAULT, data);
+
+
+        }
+
+      }
+      catch (Exception)
+      {
+      }
+      return true;
+    }
+    
+    public void LoadFlight(string file)
+    {      
+      try      
+      {
+        // The flag is cleared so only the reply for this file sets it again.
+        flightLoaded = false;
+        requestFlightPath = file;
+        simconnect.FlightLoad(file);
+      }
+      catch (Exception )
+      {
+      }
+    }
+
+
+    public bool LoadFlightPlan(string fpath)
+    {
+      bool ret = false;
+      try
+      {
+        simconnect.FlightPlanLoad(fpath);
+        ret = true;
+      }
+      catch (Exception)
+      {
+
+      }
+      return ret;
+    }
+
+    public bool MovePlane(GeoCoordinate wp)
+    {
+      bool blrt = false;
+      try
+      {
+        PositionData pos;
+        pos.Altitude = wp.Altitude;
+        pos.Latitude = wp.Latitude;
+        pos.Longitude = wp.Longitude;
+        pos.Pitch = -0;
+        pos.Bank = -1;
+        pos.Heading = wp.Course;
+        pos.Speed = wp.Speed;
+        // Object 0 is the user aircraft. The fields go in the order of the Position definition.
+        simconnect.SetDataOnSimObject(PrilaVex.DEFINITIONS.Position, 0, SIMCONNECT_DATA_SET_FLAG.DEFAULT, pos);
+        blrt = true;
+      }
+      catch (Exception)
+      {
+      }
+      return blrt;
+    }
+
+    public void SetMetar(string metar)
+    {
+      try
+      {
+        simconnect.WeatherSetObservation(10, metar);
+      }
+      catch (Exception)
+      {
+      }
+    }
+
+    public event EventHandler<FSDataReceived> DataReceived;
+
+    public void PTransmitEvent(PrilaVex.TEvents newEvent, uint data)
+    {
+      try
+      {
+        simconnect.TransmitClientEvent(0, newEvent, data, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+      }
+      catch
+      {
+      }
+    }
+
+    public void PSetData(PrilaVex.DEFINITION definition, object data)
+    {
+      try
+      {
+        simconnect.SetDataOnSimObject(definition, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_DATA_SET_FLAG.DEFAULT, data);
+      }
+      catch
+      {
+      }
+    }
+
+    // Runtime cache: SimVar name → (DEFINITION enum value, data struct registered). One def per unique name.
+    private readonly Dictionary<string, int> _writeDefIds = new(StringComparer.OrdinalIgnoreCase);
+    /// <summary>
+    /// Dynamic definition ids start at 1000 so they do not clash with the fixed DEFINITION values.
+    /// </summary>
+    private int _nextWriteDefId = 1000; // above static DEFINITION range
+
+    public void WriteSimVar(string simVarName, string unit, double value)
+    {
+      if (simconnect == null) return;
+
+      try
+      {
+        // A name is registered once, with the unit of its first call. Later calls with another
+        // unit still use that first unit.
+        if (!_writeDefIds.TryGetValue(simVarName, out var defId))
+        {
+          defId = _nextWriteDefId++;
+          simconnect.AddToDataDefinition((DEFINITION)defId, simVarName, unit, SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+          simconnect.RegisterDataDefineStruct<DoubleData>((DEFINITION)defId);
+          _writeDefIds[simVarName] = defId;
+        }
+
+        simconnect.SetDataOnSimObject((DEFINITION)defId, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_DATA_SET_FLAG.DEFAULT, new DoubleData { Value = value });
+      }
+      catch
+      {
+      }
+    }
+
+    protected virtual void OnDataReceived(FSDataReceived e)
+    {
+      DataReceived?.Invoke(this, e);
+    }
+
+    public void ReceiveData(DATA_REQUESTS request, object data)
+    {
+      var fsData = new FSDataReceived(request, data);
+      OnDataReceived(fsData);
+    }
+
+    public void SetStandardPause(bool isPaused)
+    {
+    }
+
+    public void SetActivePause(bool isPaused)
+    {
+    }
+
+    public void WriteXPDataref(string datarefPath, int value)
+    {
+    }
+
+    public void WriteFSUIPC_FailureFlaps(bool active)
+    {
+    }
+
+    private void ErrorLog(string function, Exception ex)
+    {
+      // There is one log file per day, in the current working directory.
+      string logname = "scLog_" + DateTime.Now.ToString("yyMMdd") + ".txt";
+      File.AppendAllText(logname, $"{DateTime.Now.ToString("dd/MM/yy HH:mm:ss")}\t{function}\t{ex.Message}\r\n{ex.StackTrace}\r\n");
+    }
+
+  }
+}
