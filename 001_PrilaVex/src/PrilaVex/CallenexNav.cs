@@ -238,8 +238,21 @@ namespace PrilaVex
 		
 
 
+		/// <summary>
+		/// Reads the grid file: 181 lines for latitude -90..90, each with 361 values separated by
+		/// white space for longitude -180..180, in degrees.
+		/// </summary>
 		static public void LoadMagVar(string fn)
 		{
+			string[] lines = System.IO.File.ReadAllLines(fn);
+			for (int lat = 0; lat < 181 && lat < lines.Length; lat++)
+			{
+				string[] vals = lines[lat].Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+				for (int lon = 0; lon < 361 && lon < vals.Length; lon++)
+				{
+					mVar[lon, lat] = double.Parse(vals[lon], System.Globalization.CultureInfo.InvariantCulture);
+				}
+			}
 		}
 		
 		/// <summary>

@@ -338,6 +338,17 @@ namespace PrilaVex
     };
 
     /// <summary>
+    /// Data type of a simulator variable. The numbers are SimConnect's, so a connector passes the
+    /// value on as its own data type by a cast.
+    /// </summary>
+    public enum SC_DATATYPE
+    {
+        INT32 = 1,
+        FLOAT64 = 4,
+        STRING256 = 9
+    };
+
+    /// <summary>
     /// Définition Payload Station
     /// </summary>
     public class SimVarDef
@@ -389,7 +400,7 @@ namespace PrilaVex
     /// </summary>
     public class FSEventArgs : EventArgs
     {
-        public FSEventArgs(FSEventType fsevent, object value)
+        public FSEventArgs(FSEventType fsevent, object value = null)
         {
             this.Event = fsevent;
             this.Value = value;
@@ -442,7 +453,9 @@ namespace PrilaVex
         SimStopped,
         AircraftLoaded,
         Slew,
-        Refuel
+        Refuel,
+        FlightSaved,
+        PausePosition
     }
 
     #endregion "Event messages"
@@ -497,6 +510,14 @@ namespace PrilaVex
         KEY_THROTTLE2_SET,
         KEY_THROTTLE3_SET,
         KEY_THROTTLE4_SET,
+        Beacon,
+        strobe,
+        taxiLight,
+        navLight,
+        logoLight,
+        spoiler,
+        AP,
+        IrsBonusToggle,
     };
 
     /// <summary>
@@ -930,6 +951,16 @@ namespace PrilaVex
     {
         float fFrameRate;// frame rate, in frames per second
         float fSimSpeed; // simulation speed ("Slew" must be active to change this, but no longer DOES anything in FS X!)
+    }
+
+    /// <summary>
+    /// The twenty indexed aircraft exits, "Exit Type:n" or "Exit Open:n", one double each.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public struct ExitDataStruct
+    {
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 20)]
+        public double[] Exits;
     }
 
     /// <summary>

@@ -322,12 +322,14 @@ namespace PrilaVex
           {
             // Quantity fields are unboxed as int and Level fields as double. A field of another
             // type throws and stops the remaining updates.
-            ft.Quantity = (int)fInfo.GetValue(Plane);
+            // GetValueDirect reads the packed field in place: GetValue faults on an 8-byte field
+            // that Pack = 1 leaves unaligned on ARM64 machines.
+            ft.Quantity = (int)fInfo.GetValueDirect(__makeref(Plane));
           }
           fInfo = Plane.GetType().GetFields().Where(x => x.Name == dtanks[ft.Name] + "Level").FirstOrDefault();
           if (fInfo != null)
           {
-            ft.Level = (double)fInfo.GetValue(Plane);
+            ft.Level = (double)fInfo.GetValueDirect(__makeref(Plane));
           }
         }
       }
