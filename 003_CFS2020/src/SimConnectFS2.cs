@@ -1,4 +1,5 @@
 using PrilaVex;
+using CCalsario;
 using GeoCoordinatePortable;
 using Microsoft.FlightSimulator.SimConnect;
 using System;
@@ -27,10 +28,19 @@ namespace CFS2020
         private bool isFirstData = true;
         private SimData _curData = null;
         private uint LastAIaircraftId;
+        private readonly CMobiFlight _mobiFlight = new CMobiFlight();
 
         public SimData Current
         {
             get { return _curData; }
+        }
+
+        /// <summary>
+        /// The MobiFlight bridge on this connection: L-vars and calculator code.
+        /// </summary>
+        public CMobiFlight MobiFlight
+        {
+            get { return _mobiFlight; }
         }
 
         private string _SimFolder;
@@ -116,10 +126,12 @@ namespace CFS2020
             simconnect.OnRecvQuit -= new SimConnect.RecvQuitEventHandler(simconnect_OnRecvQuit);
             simconnect.OnRecvException -= new SimConnect.RecvExceptionEventHandler(simconnect_OnRecvException);
             simconnect.OnRecvSimobjectDataBytype -= new SimConnect.RecvSimobjectDataBytypeEventHandler(simconnect_OnRecvSimobjectDataBytype);
+            simconnect.OnRecvSimobjectData -= new SimConnect.RecvSimobjectDataEventHandler(simconnect_OnRecvSimobjectData);
             simconnect.OnRecvSystemState -= new SimConnect.RecvSystemStateEventHandler(simconnect_OnRecvSysEvent);
             simconnect.OnRecvEvent -= new SimConnect.RecvEventEventHandler(simconnect_OnRecvEvent);
             simconnect.OnRecvClientData -= new SimConnect.RecvClientDataEventHandler(simconnect_OnRecvClientData);
             
+            _mobiFlight.OnDisconnected();
             simconnect.Dispose();
             // After this, any method that uses simconnect without a null check throws, and most of
             // them swallow the exception.
@@ -143,44 +155,44 @@ namespace CFS2020
                 foreach (SimVarDef vdef in _curData.VarDefs.OrderBy(x => x.Order))
                 {
                     // OUTPUT (READ) 
-                    simconnect.AddToDataDefinition(vdef.Def, vdef.Name, vdef.Unit, vdef.FSType, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                    simconnect.AddToDataDefinition(vdef.Def, vdef.Name, vdef.Unit, (SIMCONNECT_DATATYPE)vdef.FSType, 0.0f, SimConnect.SIMCONNECT_UNUSED);
                 }
 
-                simconnect.AddToDataDefinition(DEFINITIONS.EngineTime, "Initial Position", "", SIMCONNECT_DATATYPE.INITPOSITION, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITIONS.structInitialPos, "Initial Position", "", SIMCONNECT_DATATYPE.INITPOSITION, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITIONS.datainit, "PLANE LATITUDE", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITIONS.datainit, "PLANE LONGITUDE", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITIONS.datainit, "PLANE ALTITUDE", "feet", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITIONS.datainit, "PLANE PITCH DEGREES", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITIONS.datainit, "PLANE BANK DEGREES", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITIONS.datainit, "PLANE HEADING DEGREES TRUE", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITIONS.datainit, "VELOCITY WORLD X", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITIONS.datainit, "VELOCITY WORLD Y", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITIONS.datainit, "VELOCITY WORLD Z", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITIONS.datainit, "GROUND VELOCITY", "knots", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITIONS.datainit, "SIM ON GROUND", "Bool", SIMCONNECT_DATATYPE.INT32, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.PlaneInit, "Initial Position", "", SIMCONNECT_DATATYPE.INITPOSITION, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.TrafficPosition, "PLANE LATITUDE", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.TrafficPosition, "PLANE LONGITUDE", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.TrafficPosition, "PLANE ALTITUDE", "feet", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.TrafficPosition, "PLANE PITCH DEGREES", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.TrafficPosition, "PLANE BANK DEGREES", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.TrafficPosition, "PLANE HEADING DEGREES TRUE", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.TrafficPosition, "VELOCITY WORLD X", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.TrafficPosition, "VELOCITY WORLD Y", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.TrafficPosition, "VELOCITY WORLD Z", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.TrafficPosition, "GROUND VELOCITY", "knots", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.TrafficPosition, "SIM ON GROUND", "Bool", SIMCONNECT_DATATYPE.INT32, 0.0f, SimConnect.SIMCONNECT_UNUSED);
 
-                simconnect.RegisterDataDefineStruct<TrafficInjectionData>(DEFINITIONS.datainit);
+                simconnect.RegisterDataDefineStruct<TrafficInjectionData>(DEFINITIONS.TrafficPosition);
 
-                simconnect.AddToDataDefinition(DEFINITIONS.datainitai, "VELOCITY WORLD X", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITIONS.datainitai, "VELOCITY WORLD Z", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITIONS.datainitai, "GROUND VELOCITY", "knots", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.TrafficVelocityData, "VELOCITY WORLD X", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.TrafficVelocityData, "VELOCITY WORLD Z", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.TrafficVelocityData, "GROUND VELOCITY", "knots", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
 
-                simconnect.RegisterDataDefineStruct<TrafficVelocityData>(DEFINITIONS.datainitai);
+                simconnect.RegisterDataDefineStruct<TrafficVelocityData>(DEFINITIONS.TrafficVelocityData);
 
-                simconnect.AddToDataDefinition(DEFINITIONS.movingPlane, "Plane Latitude", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITIONS.movingPlane, "Plane Longitude", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITIONS.movingPlane, "PLANE ALTITUDE", "meters", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITIONS.movingPlane, "Plane Pitch Degrees", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITIONS.movingPlane, "Plane Bank Degrees", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITIONS.movingPlane, "Plane Heading Degrees True", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITIONS.movingPlane, "GROUND VELOCITY", "Knots", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.PositionData, "Plane Latitude", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.PositionData, "Plane Longitude", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.PositionData, "PLANE ALTITUDE", "meters", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.PositionData, "Plane Pitch Degrees", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.PositionData, "Plane Bank Degrees", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.PositionData, "Plane Heading Degrees True", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITIONS.PositionData, "GROUND VELOCITY", "Knots", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
 
-                simconnect.RegisterDataDefineStruct<StSim>(DEFINITIONS.SimStruct);
-                simconnect.RegisterDataDefineStruct<StPlane>(DEFINITIONS.myPlane);
-                simconnect.RegisterDataDefineStruct<StAutoPilot>(DEFINITIONS.structHoldAutopilot);
-                simconnect.RegisterDataDefineStruct<StNavCom>(DEFINITIONS.structVOR);
+                simconnect.RegisterDataDefineStruct<StSim>(DEFINITIONS.Sim);
+                simconnect.RegisterDataDefineStruct<StPlane>(DEFINITIONS.Plane);
+                simconnect.RegisterDataDefineStruct<StAutoPilot>(DEFINITIONS.AutoPilot);
+                simconnect.RegisterDataDefineStruct<StNavCom>(DEFINITIONS.NavCom);
                 simconnect.OnRecvSimobjectDataBytype += new SimConnect.RecvSimobjectDataBytypeEventHandler(simconnect_OnRecvSimobjectDataBytype);
+                simconnect.OnRecvSimobjectData += new SimConnect.RecvSimobjectDataEventHandler(simconnect_OnRecvSimobjectData);
 
                 simconnect.OnRecvAssignedObjectId += new SimConnect.RecvAssignedObjectIdEventHandler(simconnect_OnRecvAssignedObjectId);
                 simconnect.OnRecvClientData += new SimConnect.RecvClientDataEventHandler(simconnect_OnRecvClientData);
@@ -188,73 +200,79 @@ namespace CFS2020
                 
                 // The answer arrives in simconnect_OnRecvSysEvent and starts the aircraft config
                 // lookup.
-                simconnect.RequestSystemState(DATA_REQUESTS.AircraftLoaded, "AircraftLoaded");
+                simconnect.RequestSystemState(DATA_REQUESTS.ACPath, "AircraftLoaded");
                 // READ & WRITE 
-                simconnect.MapClientEventToSimEvent(EVENTS.PAUSE_SET, "PAUSE_ON");
-                simconnect.MapClientEventToSimEvent(EVENTS.PAUSE_UNSET, "PAUSE_OFF");
-                simconnect.MapClientEventToSimEvent(EVENTS.PAUSE_TOGGLE, "PAUSE_SET");
-                simconnect.MapClientEventToSimEvent(EVENTS.SET_PAUSED_EX1, "PAUSE_EX1_SET");
-                simconnect.MapClientEventToSimEvent(EVENTS.SET_SIM_RATE_DECR, "SIM_RATE_DECR");
-                simconnect.AddClientEventToNotificationGroup(hSimconnect.group1, EVENTS.SET_SIM_RATE_DECR, false);
-                simconnect.MapClientEventToSimEvent(EVENTS.SET_SIM_RATE_INCR, "SIM_RATE_INCR");
-                simconnect.AddClientEventToNotificationGroup(hSimconnect.group1, EVENTS.SET_SIM_RATE_INCR, false);
+                simconnect.MapClientEventToSimEvent(EVENTS.PAUSE, "PAUSE_ON");
+                simconnect.MapClientEventToSimEvent(EVENTS.UNPAUSE, "PAUSE_OFF");
+                simconnect.MapClientEventToSimEvent(EVENTS.PAUSE_SET, "PAUSE_SET");
+                simconnect.MapClientEventToSimEvent(EVENTS.PAUSE_EX1_SET, "PAUSE_EX1_SET");
+                simconnect.MapClientEventToSimEvent(EVENTS.SIM_RATE_DECR, "SIM_RATE_DECR");
+                simconnect.AddClientEventToNotificationGroup(hSimconnect.group1, EVENTS.SIM_RATE_DECR, false);
+                simconnect.MapClientEventToSimEvent(EVENTS.SIM_RATE_INCR, "SIM_RATE_INCR");
+                simconnect.AddClientEventToNotificationGroup(hSimconnect.group1, EVENTS.SIM_RATE_INCR, false);
 
                 // READ
-                simconnect.AddToDataDefinition(DEFINITION.Plane2D, "Plane Heading Degrees True", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITION.Plane2D, "Pushback State", "Enum", SIMCONNECT_DATATYPE.INT32, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITION.Plane2D, "Brake Parking Position", "Bool", SIMCONNECT_DATATYPE.INT32, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITION.PushBackWait, "Pushback Wait", "Bool", SIMCONNECT_DATATYPE.INT32, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITION.VelocityBodyXKts, "Velocity Body X", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITION.VelocityBodyYKts, "Velocity Body Y", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITION.VelocityBodyZKts, "Velocity Body Z", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITION.RefreshDataStruct, "Plane Heading Degrees True", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITION.RefreshDataStruct, "Pushback State", "Enum", SIMCONNECT_DATATYPE.INT32, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITION.RefreshDataStruct, "Brake Parking Position", "Bool", SIMCONNECT_DATATYPE.INT32, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITION.PushbackWait, "Pushback Wait", "Bool", SIMCONNECT_DATATYPE.INT32, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITION.VelocityX, "Velocity Body X", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITION.VelocityY, "Velocity Body Y", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITION.VelocityZ, "Velocity Body Z", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
 
-                simconnect.AddToDataDefinition(DEFINITION.RotationVelocityBodyXDPS, "Rotation Velocity Body X", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITION.RotationVelocityBodyYDPS, "Rotation Velocity Body Y", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITION.RotationVelocityBodyZDPS, "Rotation Velocity Body Z", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITION.RotationX, "Rotation Velocity Body X", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITION.RotationY, "Rotation Velocity Body Y", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITION.RotationZ, "Rotation Velocity Body Z", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
 
                 // There are 20 indexed exit variables, and each is read as a FLOAT64 field of
                 // ExitDataStruct.
                 for (uint i = 0; i < 20; i++)
                 {
-                    simconnect.AddToDataDefinition(DEFINITION.Exit, string.Format("Exit Type:{0}", i),
+                    simconnect.AddToDataDefinition(DEFINITION.ExitTypeStruct, string.Format("Exit Type:{0}", i),
                                                     "Enum", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
                 }
 
                 for (uint i = 0; i < 20; i++)
                 {
-                    simconnect.AddToDataDefinition(DEFINITION.ExitsC, string.Format("Exit Open:{0}", i),
+                    simconnect.AddToDataDefinition(DEFINITION.ExitOpenStruct, string.Format("Exit Open:{0}", i),
                                                     "percent over 100", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
                 }
 
-                simconnect.RegisterDataDefineStruct<RefreshDataStruct>(DEFINITION.Plane2D);
-                simconnect.RegisterDataDefineStruct<ExitDataStruct>(DEFINITION.Exit);
-                simconnect.RegisterDataDefineStruct<ExitDataStruct>(DEFINITION.ExitsC);
+                // SetFuel writes one level to every tank through these eleven datums.
+                foreach (string tank in new[] { "CENTER", "CENTER2", "CENTER3", "LEFT MAIN", "LEFT AUX", "LEFT TIP", "RIGHT MAIN", "RIGHT AUX", "RIGHT TIP", "EXTERNAL1", "EXTERNAL2" })
+                {
+                    simconnect.AddToDataDefinition(DEFINITION.SetFuel, "FUEL TANK " + tank + " LEVEL", "percent over 100", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                }
+
+                simconnect.RegisterDataDefineStruct<RefreshDataStruct>(DEFINITION.RefreshDataStruct);
+                simconnect.RegisterDataDefineStruct<ExitDataStruct>(DEFINITION.ExitTypeStruct);
+                simconnect.RegisterDataDefineStruct<ExitDataStruct>(DEFINITION.ExitOpenStruct);
                 
                 // 20200622 new system for GROUND SERVICES
-                simconnect.RegisterDataDefineStruct<int>(DEFINITION.PushBackWait); // out
-                simconnect.RegisterDataDefineStruct<double>(DEFINITION.VelocityBodyXKts); // in 
-                simconnect.RegisterDataDefineStruct<double>(DEFINITION.VelocityBodyYKts); // in 
-                simconnect.RegisterDataDefineStruct<double>(DEFINITION.VelocityBodyZKts); // in 
-                simconnect.RegisterDataDefineStruct<double>(DEFINITION.RotationVelocityBodyXDPS); // in 
-                simconnect.RegisterDataDefineStruct<double>(DEFINITION.RotationVelocityBodyYDPS); // in 
-                simconnect.RegisterDataDefineStruct<double>(DEFINITION.RotationVelocityBodyZDPS); // in 
+                simconnect.RegisterDataDefineStruct<int>(DEFINITION.PushbackWait); // out
+                simconnect.RegisterDataDefineStruct<double>(DEFINITION.VelocityX); // in 
+                simconnect.RegisterDataDefineStruct<double>(DEFINITION.VelocityY); // in 
+                simconnect.RegisterDataDefineStruct<double>(DEFINITION.VelocityZ); // in 
+                simconnect.RegisterDataDefineStruct<double>(DEFINITION.RotationX); // in 
+                simconnect.RegisterDataDefineStruct<double>(DEFINITION.RotationY); // in 
+                simconnect.RegisterDataDefineStruct<double>(DEFINITION.RotationZ); // in 
                 
                 simconnect.MapClientEventToSimEvent(TEvents.TOGGLE_PUSHBACK, "TOGGLE_PUSHBACK");
                 simconnect.MapClientEventToSimEvent(TEvents.TOGGLE_JETWAY, "TOGGLE_JETWAY");
                 simconnect.MapClientEventToSimEvent(TEvents.TOGGLE_AIRCRAFT_EXIT, "TOGGLE_AIRCRAFT_EXIT");
-                simconnect.MapClientEventToSimEvent(TEvents.BRAKES, "PARKING_BRAKES");
+                simconnect.MapClientEventToSimEvent(TEvents.TOGGLE_PARKING_BRAKES, "PARKING_BRAKES");
                 simconnect.MapClientEventToSimEvent(TEvents.TOGGLE_RAMPTRUCK, "TOGGLE_RAMPTRUCK");
-                simconnect.MapClientEventToSimEvent(TEvents.SET_AXIS_TUG_HEADING, "KEY_TUG_HEADING"); // PARAM = Heading parking position
-                simconnect.MapClientEventToSimEvent(TEvents.REQUEST_FUEL_KEY, "REQUEST_FUEL_KEY");
+                simconnect.MapClientEventToSimEvent(TEvents.SET_TUG_HEADING, "KEY_TUG_HEADING"); // PARAM = Heading parking position
+                simconnect.MapClientEventToSimEvent(TEvents.REQUEST_FUEL, "REQUEST_FUEL_KEY");
                 simconnect.MapClientEventToSimEvent(TEvents.REQUEST_LUGGAGE, "REQUEST_LUGGAGE");
                 simconnect.MapClientEventToSimEvent(TEvents.REQUEST_POWER_SUPPLY, "REQUEST_POWER_SUPPLY");
                 simconnect.MapClientEventToSimEvent(TEvents.REQUEST_CATERING, "REQUEST_CATERING");
 
                 // With CHANGED, these periodic requests return data only when a value has changed
                 // since the last send.
-                simconnect.RequestDataOnSimObject(DATA_REQUESTS.REFRESH_DATA, DEFINITION.Plane2D, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
-                simconnect.RequestDataOnSimObject(DATA_REQUESTS.REFRESH_EXIT, DEFINITION.Exit, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
-                simconnect.RequestDataOnSimObject(DATA_REQUESTS.REFRESH_EXITC, DEFINITION.ExitsC, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
+                simconnect.RequestDataOnSimObject(DATA_REQUESTS.RefreshDataRequest, DEFINITION.RefreshDataStruct, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
+                simconnect.RequestDataOnSimObject(DATA_REQUESTS.ExitTypeRequest, DEFINITION.ExitTypeStruct, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
+                simconnect.RequestDataOnSimObject(DATA_REQUESTS.ExitOpenRequest, DEFINITION.ExitOpenStruct, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
 
                 foreach (System.Enum ev in _curData.Events.Keys)
                 {
@@ -273,26 +291,26 @@ namespace CFS2020
 
         private void subscribeToSystemEvent()
         {
-            simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.AircraftLoaded, "AircraftLoaded");
+            simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.AIRLOADED, "AircraftLoaded");
 
-            simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.SimStart, "SimStart");  // pilot start Sim 
-            simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.SimStop, "SimStop");  // user exits the sim/gameplay
-            simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.FlightLoaded, "FlightLoaded");  // user flight plan file is loaded
-            simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.FlightSaved, "FlightSaved");  // user save flight
-            simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.Paused, "Paused");  // get Sim start PAUSED 
-            simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.Unpaused, "Unpaused");  // get Sim start UNPAUSED 
-            simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.Pause_EX1, "Pause_EX1");  // get Sim start UNPAUSED 
+            simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.SIMSTART, "SimStart");  // pilot start Sim 
+            simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.SIMSTOP, "SimStop");  // user exits the sim/gameplay
+            simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.FLIGHTLOADED, "FlightLoaded");  // user flight plan file is loaded
+            simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.FLIGHTSAVED, "FlightSaved");  // user save flight
+            simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.PAUSED, "Paused");  // get Sim start PAUSED 
+            simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.UNPAUSED, "Unpaused");  // get Sim start UNPAUSED 
+            simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.PAUSE_EX1, "Pause_EX1");  // get Sim start UNPAUSED 
 
             // Only the pause notifications are switched on. The other subscriptions stay
             // registered but silent.
-            simconnect.SetSystemEventState(SYSTEMEVENTS.SimStart, SIMCONNECT_STATE.OFF);
-            simconnect.SetSystemEventState(SYSTEMEVENTS.SimStop, SIMCONNECT_STATE.OFF);
-            simconnect.SetSystemEventState(SYSTEMEVENTS.AircraftLoaded, SIMCONNECT_STATE.OFF);
-            simconnect.SetSystemEventState(SYSTEMEVENTS.FlightLoaded, SIMCONNECT_STATE.OFF);
-            simconnect.SetSystemEventState(SYSTEMEVENTS.FlightSaved, SIMCONNECT_STATE.OFF);
-            simconnect.SetSystemEventState(SYSTEMEVENTS.Paused, SIMCONNECT_STATE.ON);
-            simconnect.SetSystemEventState(SYSTEMEVENTS.Unpaused, SIMCONNECT_STATE.ON);
-            simconnect.SetSystemEventState(SYSTEMEVENTS.Pause_EX1, SIMCONNECT_STATE.ON);
+            simconnect.SetSystemEventState(SYSTEMEVENTS.SIMSTART, SIMCONNECT_STATE.OFF);
+            simconnect.SetSystemEventState(SYSTEMEVENTS.SIMSTOP, SIMCONNECT_STATE.OFF);
+            simconnect.SetSystemEventState(SYSTEMEVENTS.AIRLOADED, SIMCONNECT_STATE.OFF);
+            simconnect.SetSystemEventState(SYSTEMEVENTS.FLIGHTLOADED, SIMCONNECT_STATE.OFF);
+            simconnect.SetSystemEventState(SYSTEMEVENTS.FLIGHTSAVED, SIMCONNECT_STATE.OFF);
+            simconnect.SetSystemEventState(SYSTEMEVENTS.PAUSED, SIMCONNECT_STATE.ON);
+            simconnect.SetSystemEventState(SYSTEMEVENTS.UNPAUSED, SIMCONNECT_STATE.ON);
+            simconnect.SetSystemEventState(SYSTEMEVENTS.PAUSE_EX1, SIMCONNECT_STATE.ON);
 
         }
 
@@ -308,7 +326,7 @@ namespace CFS2020
 
         private void simconnect_OnRecvSysEvent(SimConnect sender, SIMCONNECT_RECV_SYSTEM_STATE recEvent)
         {
-            if (recEvent.dwRequestID == (uint)DATA_REQUESTS.AircraftLoaded)
+            if (recEvent.dwRequestID == (uint)DATA_REQUESTS.ACPath)
             {
                 AircraftLoaded(recEvent.szString);
             }
@@ -434,7 +452,9 @@ namespace CFS2020
                     {
                         if (key == "ui_type")
                         {
-                            string[] x = l.Split(' ');
+                            // The first word of the value, quotes stripped, not of the line,
+                            // whose first word is the key itself.
+                            string[] x = l.Substring(l.IndexOf('=') + 1).Replace("\"", "").Trim().Split(' ');
                             if (x.Length > 0)
                             {
                                 val = x[0].Trim();
@@ -478,19 +498,19 @@ namespace CFS2020
             switch ((SYSTEMEVENTS)recEvent.uEventID)
             {
                 // start
-                case SYSTEMEVENTS.AircraftLoaded:
+                case SYSTEMEVENTS.AIRLOADED:
                     RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.AircraftLoaded, ""));
                     break;
 
-                case SYSTEMEVENTS.Paused:
+                case SYSTEMEVENTS.PAUSED:
                     RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Paused, "standard"));
                     break;
 
-                case SYSTEMEVENTS.Unpaused:
+                case SYSTEMEVENTS.UNPAUSED:
                     RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Unpaused, ""));
                     break;
 
-                case SYSTEMEVENTS.Pause_EX1:
+                case SYSTEMEVENTS.PAUSE_EX1:
                     uint dwFlags = recEvent.dwData;
                     // Pause_EX1 passes its pause flags in dwData. A value of 0 means fully
                     // unpaused. Bit 0x4 is reported as active pause. Any other set bit outside 0x8
@@ -500,22 +520,22 @@ namespace CFS2020
                         RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Unpaused, ""));
                     }
                     else if ((dwFlags & 0x00000004) != 0)
-                        RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.ActivePaused, "active"));  // UI
+                        RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.PausedActive, "active"));  // UI
                     else if ((dwFlags & 0xFFFFFFF7) > 0)
                         RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Paused, "standard"));  // Pause for everyone
                     break;
 
-                case SYSTEMEVENTS.SimStart:
-                case SYSTEMEVENTS.SimStop:
-                case SYSTEMEVENTS.FlightLoaded:
-                case SYSTEMEVENTS.FlightSaved:
+                case SYSTEMEVENTS.SIMSTART:
+                case SYSTEMEVENTS.SIMSTOP:
+                case SYSTEMEVENTS.FLIGHTLOADED:
+                case SYSTEMEVENTS.FLIGHTSAVED:
                     // just a reminder that we have intercepted an event
                     break;
 
             }
         }
 
-        public void WriteMessage(string message, MessageTypeEnum type = MessageTypeEnum.INFO, short seconds = 5)
+        public void WriteMessage(string message, MessageTypeEnum type = MessageTypeEnum.Info, short seconds = 5)
         {
             try
             {
@@ -524,22 +544,22 @@ namespace CFS2020
                 SIMCONNECT_TEXT_TYPE xtype = SIMCONNECT_TEXT_TYPE.PRINT_BLACK;
                 switch (type)
                 {
-                    case MessageTypeEnum.INFO:
+                    case MessageTypeEnum.Info:
                         xtype = SIMCONNECT_TEXT_TYPE.PRINT_BLUE;
                         break;
-                    case MessageTypeEnum.WARNING:
+                    case MessageTypeEnum.Success:
                         xtype = SIMCONNECT_TEXT_TYPE.PRINT_GREEN;
                         break;
-                    case MessageTypeEnum.CAUTION:
+                    case MessageTypeEnum.Warning:
                         xtype = SIMCONNECT_TEXT_TYPE.PRINT_YELLOW;
                         break;
-                    case MessageTypeEnum.SCROLL:
+                    case MessageTypeEnum.Error:
                         xtype = SIMCONNECT_TEXT_TYPE.PRINT_RED;
                         break;
 
                 }
                 if (simconnect != null)
-                    simconnect.Text(xtype, (float)seconds, DEFINITION.message, message);
+                    simconnect.Text(xtype, (float)seconds, DEFINITION.Text, message);
             }
             catch (Exception)
             {
@@ -548,11 +568,12 @@ namespace CFS2020
 
         private void simconnect_OnRecvOpen(SimConnect sender, SIMCONNECT_RECV_OPEN data)
         {
+            _mobiFlight.OnConnected(sender);
         }
 
         private void simconnect_OnRecvQuit(SimConnect sender, SIMCONNECT_RECV data)
         {
-            RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.Quit, "quit"));
+            RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.SimStopped, "quit"));
             Disconnect();
         }
 
@@ -562,14 +583,15 @@ namespace CFS2020
 
         private void simconnect_OnRecvClientData(SimConnect sender, SIMCONNECT_RECV_CLIENT_DATA data)
         {
+            _mobiFlight.HandleClientData(data);
         }
 
         public void WriteDateAndTime(DateTime utc)
         {
-            simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, RTEvents.KEY_ZULU_YEAR_SET, (uint)utc.Year, NOTIF_GROUP.NORM, SIMCONNECT_EVENT_FLAG.DEFAULT);
-            simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, RTEvents.KEY_ZULU_DAY_OF_YEAR_SET, (uint)utc.DayOfYear, NOTIF_GROUP.NORM2, SIMCONNECT_EVENT_FLAG.DEFAULT);
-            simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, RTEvents.KEY_ZULU_HOURS_SET, (uint)utc.Hour, NOTIF_GROUP.NORM3, SIMCONNECT_EVENT_FLAG.DEFAULT);
-            simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, RTEvents.KEY_ZULU_MINUTES_SET, (uint)utc.Minute, NOTIF_GROUP.NORM4, SIMCONNECT_EVENT_FLAG.DEFAULT);
+            simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, TEvents.ZULU_YEAR_SET, (uint)utc.Year, NOTIF_GROUP.ZULU_YEAR_SET, SIMCONNECT_EVENT_FLAG.DEFAULT);
+            simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, TEvents.ZULU_DAY_SET, (uint)utc.DayOfYear, NOTIF_GROUP.ZULU_DAY_SET, SIMCONNECT_EVENT_FLAG.DEFAULT);
+            simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, TEvents.ZULU_HOURS_SET, (uint)utc.Hour, NOTIF_GROUP.ZULU_HOURS_SET, SIMCONNECT_EVENT_FLAG.DEFAULT);
+            simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, TEvents.ZULU_MINUTES_SET, (uint)utc.Minute, NOTIF_GROUP.ZULU_MINUTES_SET, SIMCONNECT_EVENT_FLAG.DEFAULT);
 
 
         }
@@ -614,19 +636,19 @@ namespace CFS2020
             StPlane planeData = _curData.Plane;
             switch ((DATA_REQUESTS)data.dwRequestID)
             {
-                case DATA_REQUESTS.REQUEST_1:   // simstruct
+                case DATA_REQUESTS.Sim:   // simstruct
                     _curData.Sim = (StSim)data.dwData[0];
                     // detect aircraft switch
                     if (_curData.Sim.PlaneName != simVars.PlaneName)
                     {
-                        simconnect.RequestSystemState(DATA_REQUESTS.AircraftLoaded, "AircraftLoaded");
+                        simconnect.RequestSystemState(DATA_REQUESTS.ACPath, "AircraftLoaded");
                         _curData.AircraftName2 = _curData.Sim.PlaneName;
                         // Setting isFirstData again makes the next tick that reports stations
                         // rebuild the payload data for the new aircraft.
                         isFirstData = true;
 
                         // Signal new Aircraft
-                        RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.AircraftChanged, _curData.Sim.PlaneName));
+                        RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.PlaneChanged, _curData.Sim.PlaneName));
                         _curData.PlaneEditor = GetPlaneEditor();  // perform once
                     }
 
@@ -644,7 +666,7 @@ namespace CFS2020
                             // The connection is closed before subscribers are told, and the break
                             // skips the slew and rate checks for this tick.
                             Disconnect();
-                            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.CrashDetected, _curData.Sim.CrashFlag));
+                            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Crashed, _curData.Sim.CrashFlag));
                             break;
                         }
                     }
@@ -656,7 +678,7 @@ namespace CFS2020
                             // Slew works like a crash: turning slew on closes the connection and
                             // stops further checks. Turning it off raises nothing.
                             Disconnect();
-                            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.SlewActived, _curData.Sim.isSlewActive));
+                            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Slew, _curData.Sim.isSlewActive));
                             break;
                         }
                     }
@@ -665,13 +687,13 @@ namespace CFS2020
                     {
                         // The event carries the new rate and is raised for every change, in either
                         // direction.
-                        RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.TimeAccelerationInOut, _curData.Sim.SimulationRate));
+                        RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.SimulationRate, _curData.Sim.SimulationRate));
                         break;
                     }
 
                     break;
 
-                case DATA_REQUESTS.REQUEST_MYPLANE:  // planestruct
+                case DATA_REQUESTS.Plane:  // planestruct
                     _curData.Plane = (StPlane)data.dwData[0];
                     // Vs is Vs2020 scaled by 60, so a reading of 10 becomes 600.
                     _curData.Plane.Vs = _curData.Plane.Vs2020 * 60;
@@ -682,11 +704,11 @@ namespace CFS2020
 
                     break;
 
-                case DATA_REQUESTS.REQUEST_4:  // autopilot
+                case DATA_REQUESTS.AutoPilot:  // autopilot
                     _curData.AutoPilot = (StAutoPilot)data.dwData[0];
                     break;
 
-                case DATA_REQUESTS.REQUEST_3:  // ILS stuff
+                case DATA_REQUESTS.NavCom:  // ILS stuff
                     _curData.NavCom = (StNavCom)data.dwData[0];
                     // The transponder code arrives as BCD, so its hex digits are the squawk
                     // digits: 0x1200 (4608) formats as "1200" and is parsed back as the decimal
@@ -803,6 +825,9 @@ namespace CFS2020
             }
 
             _curData.GetTanks();
+
+            // prepare the set weight struct that SetPayload writes
+            SetupSetPayloadStruct(ns);
         }
 
         // setpayload
@@ -811,14 +836,14 @@ namespace CFS2020
             for (int i = 0; i < ns; i++)
             {
                 int s = i + 1;
-                simconnect.AddToDataDefinition(DEFINITIONS.inputPayloadStation,
+                simconnect.AddToDataDefinition(DEFINITIONS.SetPayload,
                                                "PAYLOAD STATION WEIGHT:" + s.ToString(),
                                                    "pounds",
                                                    SIMCONNECT_DATATYPE.INT32, 0.0f,
                                                    SimConnect.SIMCONNECT_UNUSED);
             }
 
-            simconnect.RegisterDataDefineStruct<FSSetPayloadStruct>(DEFINITIONS.inputPayloadStation);
+            simconnect.RegisterDataDefineStruct<FSSetPayloadStruct>(DEFINITIONS.SetPayload);
         }
 
         /// <summary>
@@ -861,7 +886,7 @@ namespace CFS2020
                 if (reste < 0)
                     return "KO:Poids maxi.atteint";
 
-                simconnect.SetDataOnSimObject(DEFINITIONS.inputPayloadStation, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_DATA_SET_FLAG.DEFAULT, p);
+                simconnect.SetDataOnSimObject(DEFINITIONS.SetPayload, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_DATA_SET_FLAG.DEFAULT, p);
                 ret = "OK";
             }
             catch (Exception)
@@ -873,14 +898,14 @@ namespace CFS2020
         private void timer1_Tick(object sender, ElapsedEventArgs e)
         {
             // Get info on Simulator itself
-            simconnect.RequestDataOnSimObjectType(DATA_REQUESTS.REQUEST_1, DEFINITIONS.SimStruct, 0, SIMCONNECT_SIMOBJECT_TYPE.USER);
+            simconnect.RequestDataOnSimObjectType(DATA_REQUESTS.Sim, DEFINITIONS.Sim, 0, SIMCONNECT_SIMOBJECT_TYPE.USER);
 
             // Get info about your own plane
-            simconnect.RequestDataOnSimObjectType(DATA_REQUESTS.REQUEST_MYPLANE, DEFINITIONS.myPlane, 0, SIMCONNECT_SIMOBJECT_TYPE.USER);
+            simconnect.RequestDataOnSimObjectType(DATA_REQUESTS.Plane, DEFINITIONS.Plane, 0, SIMCONNECT_SIMOBJECT_TYPE.USER);
 
             // Autopilot and Nav1 Radio
-            simconnect.RequestDataOnSimObjectType(DATA_REQUESTS.REQUEST_4, DEFINITIONS.structHoldAutopilot, 0, SIMCONNECT_SIMOBJECT_TYPE.USER);
-            simconnect.RequestDataOnSimObjectType(DATA_REQUESTS.REQUEST_3, DEFINITIONS.structVOR, 0, SIMCONNECT_SIMOBJECT_TYPE.USER);
+            simconnect.RequestDataOnSimObjectType(DATA_REQUESTS.AutoPilot, DEFINITIONS.AutoPilot, 0, SIMCONNECT_SIMOBJECT_TYPE.USER);
+            simconnect.RequestDataOnSimObjectType(DATA_REQUESTS.NavCom, DEFINITIONS.NavCom, 0, SIMCONNECT_SIMOBJECT_TYPE.USER);
 
             // Only Once after flightLoaded
             if (!isFirstData)
@@ -897,7 +922,16 @@ namespace CFS2020
 
         public bool SetData(Enum defid, double dvalue)
         {
-            return true;
+            bool ret = false;
+            try
+            {
+                simconnect.SetDataOnSimObject(defid, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_DATA_SET_FLAG.DEFAULT, dvalue);
+                ret = true;
+            }
+            catch (Exception)
+            {
+            }
+            return ret;
         }
 
         public string GetPlaneEditor()
@@ -945,7 +979,7 @@ namespace CFS2020
                 if (weight > reste)
                     return "KO:Poids maxi.atteint";
 
-                simconnect.SetDataOnSimObject(DEFINITIONS.SetPayloads, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_DATA_SET_FLAG.DEFAULT, Current.PayloadWeights);
+                simconnect.SetDataOnSimObject(DEFINITIONS.Payloads, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_DATA_SET_FLAG.DEFAULT, Current.PayloadWeights);
                 ret = "OK";
             }
             catch (Exception)
@@ -959,6 +993,9 @@ namespace CFS2020
             string ret = "KO";
             try
             {
+                // Every tank gets the same level: the volume in gallons over the total capacity.
+                object level = volume / Current.FuelCapacity();
+                simconnect.SetDataOnSimObject(DEFINITION.SetFuel, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_DATA_SET_FLAG.DEFAULT, Enumerable.Repeat(level, 11).ToArray());
                 ret = "OK";
             }
             catch (Exception ex)
@@ -1000,14 +1037,14 @@ namespace CFS2020
             {
                 // Speed notifications are turned off while the rate event is sent and turned on
                 // again afterwards.
-                simconnect.SetSystemEventState(SYSTEMEVENTS.requestSimSpeed, SIMCONNECT_STATE.OFF);
+                simconnect.SetSystemEventState(SYSTEMEVENTS.FRAME, SIMCONNECT_STATE.OFF);
                 if (isMinus)
                     simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER,
-                                            EVENTS.SET_SIM_RATE_DECR, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
+                                            EVENTS.SIM_RATE_DECR, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
                 else
                     simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER,
-                                            EVENTS.SET_SIM_RATE_INCR, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
-                simconnect.SetSystemEventState(SYSTEMEVENTS.requestSimSpeed, SIMCONNECT_STATE.ON);
+                                            EVENTS.SIM_RATE_INCR, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
+                simconnect.SetSystemEventState(SYSTEMEVENTS.FRAME, SIMCONNECT_STATE.ON);
 
                 ret = true;
             }
@@ -1024,7 +1061,7 @@ namespace CFS2020
             int cnt = 0;
             try
             {
-                simconnect.SetSystemEventState(SYSTEMEVENTS.requestSimSpeed, SIMCONNECT_STATE.OFF);
+                simconnect.SetSystemEventState(SYSTEMEVENTS.FRAME, SIMCONNECT_STATE.OFF);
                 // This gives the number of SIM_RATE_DECR steps sent to come back from the current
                 // rate: 32 gives 5 and 2 gives 1. Any rate not listed leaves cnt at 0, so nothing
                 // is sent.
@@ -1043,9 +1080,9 @@ namespace CFS2020
                     if (_curData.Sim.SimulationRate == 2) cnt = 1;
                 for (int i = 0; i < cnt; i++)
                 {
-                    simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.SET_SIM_RATE_DECR, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
+                    simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.SIM_RATE_DECR, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
                 }
-                simconnect.SetSystemEventState(SYSTEMEVENTS.requestSimSpeed, SIMCONNECT_STATE.ON);
+                simconnect.SetSystemEventState(SYSTEMEVENTS.FRAME, SIMCONNECT_STATE.ON);
 
                 ret = true;
             }
@@ -1062,11 +1099,11 @@ namespace CFS2020
             {
                 if (isPause)
                 {
-                    simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.PAUSE_SET, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+                    simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.PAUSE, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
                 }
                 else
                 {
-                    simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.PAUSE_UNSET, 0, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+                    simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.UNPAUSE, 0, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
                 }
 
             }
@@ -1079,15 +1116,15 @@ namespace CFS2020
         {
             // Ids for simulated objects are checked first. They are kept as the object that
             // DespawnLastObject removes.
-            if (data.dwRequestID == (uint)DATA_REQUESTS.INJECT_TARGET_SIM)
+            if (data.dwRequestID == (uint)DATA_REQUESTS.AISpawn)
             {
                 AiID = data.dwObjectID;
                 LastAIaircraftId = AiID;
                 return;
             }
-            // Request ids at or above SPAWN_TRAFFIC_BASE are traffic spawns. The caller matches
+            // Request ids at or above FSTrafficSpawn are traffic spawns. The caller matches
             // the returned object id to its spawn through RequestId.
-            if (data.dwRequestID >= (uint)DATA_REQUESTS.SPAWN_TRAFFIC_BASE)
+            if (data.dwRequestID >= (uint)DATA_REQUESTS.FSTrafficSpawn)
             {
                 try
                 {
@@ -1152,13 +1189,13 @@ namespace CFS2020
 
         /// <summary>
         /// SetDataOnSimObject on a previously-spawned non-ATC AI aircraft, using the
-        /// DEFINITIONS.datainit definition (see TrafficInjectionData).
+        /// DEFINITIONS.TrafficPosition definition (see TrafficInjectionData).
         /// </summary>
         public bool MoveTrafficAircraft(uint objectId, TrafficInjectionData data)
         {
             try
             {
-                simconnect.SetDataOnSimObject(DEFINITIONS.datainit, objectId,
+                simconnect.SetDataOnSimObject(DEFINITIONS.TrafficPosition, objectId,
                                               SIMCONNECT_DATA_SET_FLAG.DEFAULT, data);
                 return true;
             }
@@ -1172,7 +1209,7 @@ namespace CFS2020
         {
             try
             {
-                simconnect.SetDataOnSimObject(DEFINITIONS.datainitai, objectId,
+                simconnect.SetDataOnSimObject(DEFINITIONS.TrafficVelocityData, objectId,
                                               SIMCONNECT_DATA_SET_FLAG.DEFAULT, vel);
             }
             catch (Exception) { }
@@ -1182,7 +1219,7 @@ namespace CFS2020
         {
             try
             {
-                simconnect.AIRemoveObject(objectId, DATA_REQUESTS.INJECT_TARGET_REMOVED);
+                simconnect.AIRemoveObject(objectId, DATA_REQUESTS.AI_DESPAWN);
             }
             catch (Exception) { }
         }
@@ -1201,7 +1238,7 @@ namespace CFS2020
                 init.Heading   = obj.Heading;
                 init.OnGround  = obj.OnGround;
                 init.Airspeed  = obj.Airspeed;
-                simconnect.AICreateSimulatedObject(obj.Title, init, DATA_REQUESTS.INJECT_TARGET_SIM);
+                simconnect.AICreateSimulatedObject(obj.Title, init, DATA_REQUESTS.AISpawn);
             }
             catch (Exception)
             {
@@ -1220,7 +1257,7 @@ namespace CFS2020
                 {
                     lock (lockObj)
                     {
-                        simconnect.AIRemoveObject(LastAIaircraftId, DATA_REQUESTS.INJECT_TARGET_REMOVED);
+                        simconnect.AIRemoveObject(LastAIaircraftId, DATA_REQUESTS.AI_DESPAWN);
                         ret = true;
                     }
                 }
@@ -1242,7 +1279,7 @@ namespace CFS2020
                 if (wpts != null)
                 {
                     // the second waypoint gets 0x500004 flags, all others 0x100004
-                    simconnect.AddToDataDefinition(DEFINITIONS.AiWayPointList, "AI WAYPOINT LIST", "number", SIMCONNECT_DATATYPE.WAYPOINT, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                    simconnect.AddToDataDefinition(DEFINITIONS.SpawnWaypoints, "AI WAYPOINT LIST", "number", SIMCONNECT_DATATYPE.WAYPOINT, 0.0f, SimConnect.SIMCONNECT_UNUSED);
                     SIMCONNECT_DATA_WAYPOINT[] wayPoints = new SIMCONNECT_DATA_WAYPOINT[wpts.Count];
 
                     // Each waypoint takes its position and speed from the input list. Only the
@@ -1267,7 +1304,7 @@ namespace CFS2020
                     object[] wpts2 = new object[wayPoints.Length];
                     wayPoints.CopyTo(wpts2, 0);
 
-                    simconnect.SetDataOnSimObject(DEFINITIONS.AiWayPointList, objectid, SIMCONNECT_DATA_SET_FLAG.DEFAULT, wpts2);
+                    simconnect.SetDataOnSimObject(DEFINITIONS.SpawnWaypoints, objectid, SIMCONNECT_DATA_SET_FLAG.DEFAULT, wpts2);
                 }
             }
             catch (Exception)
@@ -1278,7 +1315,16 @@ namespace CFS2020
 
         public bool LoadFlightPlan(string fpath)
         {
-            return true;
+            bool ret = false;
+            try
+            {
+                simconnect.FlightPlanLoad(fpath);
+                ret = true;
+            }
+            catch (Exception)
+            {
+            }
+            return ret;
         }
 
         public bool MovePlane(GeoCoordinate wp)
@@ -1296,7 +1342,7 @@ namespace CFS2020
                 posdata.Speed = wp.Speed;
 
                 // Object id 0 addresses the user aircraft, so this moves the player's own plane.
-                simconnect.SetDataOnSimObject(DEFINITIONS.movingPlane, 0, SIMCONNECT_DATA_SET_FLAG.DEFAULT, posdata);
+                simconnect.SetDataOnSimObject(DEFINITIONS.PositionData, 0, SIMCONNECT_DATA_SET_FLAG.DEFAULT, posdata);
                 ret = true;
             }
             catch (Exception)
@@ -1355,7 +1401,8 @@ namespace CFS2020
 
         // Definition ids registered on demand for WriteSimVar, by variable name.
         private readonly Dictionary<string, int> _writeDefIds = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
-        private int _nextWriteDefId = 1000;
+        // Above the DEFINITIONS traffic ids (1000 to 1002), which share SimConnect's id space.
+        private int _nextWriteDefId = 1100;
 
         public void WriteSimVar(string simVarName, string unit, double value)
         {
@@ -1365,7 +1412,7 @@ namespace CFS2020
                 int defId;
                 if (!_writeDefIds.TryGetValue(simVarName, out defId))
                 {
-                    // A definition id is taken from 1000 upward the first time a variable name is
+                    // A definition id is taken from 1100 upward the first time a variable name is
                     // seen, and names are compared case-insensitively. Later writes reuse it, so
                     // each name is registered only once per connection.
                     defId = _nextWriteDefId++;
@@ -1406,7 +1453,7 @@ namespace CFS2020
                 // PAUSE_SET takes 1 to pause and 0 to resume.
                 uint iPause = isPaused ? (uint)1 : (uint)0;
                 simconnect.TransmitClientEvent(0,
-                                        EVENTS.PAUSE_TOGGLE, iPause, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+                                        EVENTS.PAUSE_SET, iPause, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
             }
             catch (Exception)
             {
@@ -1420,7 +1467,7 @@ namespace CFS2020
             {
                 uint iPause = isPaused ? (uint)1 : (uint)0;
                 simconnect.TransmitClientEvent(0,
-                                        EVENTS.SET_PAUSED_EX1, iPause, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+                                        EVENTS.PAUSE_EX1_SET, iPause, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
             }
             catch (Exception)
             {

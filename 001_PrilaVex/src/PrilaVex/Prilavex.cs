@@ -289,11 +289,13 @@ namespace PrilaVex
     }
 
     /// <summary>
-    /// Ids count up from 0. SetPayload here is 3 and is separate from DEFINITIONS.SetPayload = 403.
+    /// Ids count up from 100. SetPayload here is 103 and is separate from DEFINITIONS.SetPayload =
+    /// 403: SimConnect keeps one id space for all of a client's data definitions, so these stay
+    /// clear of the DEFINITIONS ids.
     /// </summary>
     public enum DEFINITION
     {
-        DataStruct = 0,
+        DataStruct = 100,
         FailureSimVarWrite,
         SetFuel,
         SetPayload,
