@@ -1,4 +1,5 @@
 using PrilaVex;
+using CCalsario;
 using LockheedMartin.Prepar3D.SimConnect;
 using GeoCoordinatePortable;
 using System;
@@ -130,25 +131,25 @@ namespace CP3D
         // order must match the field layout of the StSim/StPlane structs they are read into.
         foreach (SimVarDef d in _curData.VarDefs.OrderBy(x=>x.Order))
         {
-          simconnect.AddToDataDefinition(d.Def, d.Name, d.Unit, d.FSType, 0, SimConnect.SIMCONNECT_UNUSED);
+          simconnect.AddToDataDefinition(d.Def, d.Name, d.Unit, (SIMCONNECT_DATATYPE)d.FSType, 0, SimConnect.SIMCONNECT_UNUSED);
         }
 
 
         // The INITPOSITION definition is reused by MoveTrafficAircraft to reposition traffic
         // objects.
-        simconnect.AddToDataDefinition(DEFINITIONS.IniPosition, "Initial Position", "", SIMCONNECT_DATATYPE.INITPOSITION, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITIONS.PlaneInit, "Initial Position", "", SIMCONNECT_DATATYPE.INITPOSITION, 0, SimConnect.SIMCONNECT_UNUSED);
         // These seven fields must stay in the same order as PositionData, which MovePlane writes
         // in one block.
-        simconnect.AddToDataDefinition(DEFINITIONS.Position, "Plane Latitude", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
-        simconnect.AddToDataDefinition(DEFINITIONS.Position, "Plane Longitude", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
-        simconnect.AddToDataDefinition(DEFINITIONS.Position, "PLANE ALTITUDE", "meters", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
-        simconnect.AddToDataDefinition(DEFINITIONS.Position, "Plane Pitch Degrees", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
-        simconnect.AddToDataDefinition(DEFINITIONS.Position, "Plane Bank Degrees", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
-        simconnect.AddToDataDefinition(DEFINITIONS.Position, "Plane Heading Degrees True", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
-        simconnect.AddToDataDefinition(DEFINITIONS.Position, "GROUND VELOCITY", "Knots", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITIONS.PositionData, "Plane Latitude", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITIONS.PositionData, "Plane Longitude", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITIONS.PositionData, "PLANE ALTITUDE", "meters", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITIONS.PositionData, "Plane Pitch Degrees", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITIONS.PositionData, "Plane Bank Degrees", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITIONS.PositionData, "Plane Heading Degrees True", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITIONS.PositionData, "GROUND VELOCITY", "Knots", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
 
-        simconnect.RegisterDataDefineStruct<StSim>(DEFINITIONS.Struct1);
-        simconnect.RegisterDataDefineStruct<StPlane>(DEFINITIONS.Struct2);
+        simconnect.RegisterDataDefineStruct<StSim>(DEFINITIONS.Sim);
+        simconnect.RegisterDataDefineStruct<StPlane>(DEFINITIONS.Plane);
 
         /// catch a simobject data request
         simconnect.OnRecvSimobjectDataBytype += new SimConnect.RecvSimobjectDataBytypeEventHandler(simconnect_OnRecvSimobjectDataBytype);
@@ -162,80 +163,85 @@ namespace CP3D
         simconnect.OnRecvSystemState += new SimConnect.RecvSystemStateEventHandler(simconnect_OnRecvSysEvent);
         // Asks for the loaded aircraft file path. The reply sets PlaneAirPath and isFullLoaded in
         // simconnect_OnRecvSysEvent.
-        simconnect.RequestSystemState(DATA_REQUESTS.PLANEPath, "AircraftLoaded");
+        simconnect.RequestSystemState(DATA_REQUESTS.ACPath, "AircraftLoaded");
 
-        simconnect.AddClientEventToNotificationGroup(hSimconnect.group1, EVENTS.RATE_RESET, false);
-        simconnect.MapClientEventToSimEvent(EVENTS.RATE_DECREASE, "SIM_RATE_DECR");
-        simconnect.AddClientEventToNotificationGroup(hSimconnect.group1, EVENTS.RATE_DECREASE, false);
-        simconnect.MapClientEventToSimEvent(EVENTS.RATE_INCREASE, "SIM_RATE_INCR");
-        simconnect.AddClientEventToNotificationGroup(hSimconnect.group1, EVENTS.RATE_INCREASE, false);
+        simconnect.MapClientEventToSimEvent(EVENTS.SIM_RATE_DECR, "SIM_RATE_DECR");
+        simconnect.AddClientEventToNotificationGroup(hSimconnect.group1, EVENTS.SIM_RATE_DECR, false);
+        simconnect.MapClientEventToSimEvent(EVENTS.SIM_RATE_INCR, "SIM_RATE_INCR");
+        simconnect.AddClientEventToNotificationGroup(hSimconnect.group1, EVENTS.SIM_RATE_INCR, false);
         simconnect.SetNotificationGroupPriority(hSimconnect.group1, SimConnect.SIMCONNECT_GROUP_PRIORITY_HIGHEST);
-        simconnect.MapClientEventToSimEvent(EVENTS.PAUSE_ON, "PAUSE_ON");
-        simconnect.MapClientEventToSimEvent(EVENTS.PAUSE_OFF, "PAUSE_OFF");
+        simconnect.MapClientEventToSimEvent(EVENTS.PAUSE, "PAUSE_ON");
+        simconnect.MapClientEventToSimEvent(EVENTS.UNPAUSE, "PAUSE_OFF");
 
-        simconnect.AddToDataDefinition(DEFINITION.Refresh, "Plane Heading Degrees True", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
-        simconnect.AddToDataDefinition(DEFINITION.Refresh, "Pushback State", "Enum", SIMCONNECT_DATATYPE.INT32, 0, SimConnect.SIMCONNECT_UNUSED);
-        simconnect.AddToDataDefinition(DEFINITION.Refresh, "Brake Parking Position", "Bool", SIMCONNECT_DATATYPE.INT32, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITION.RefreshDataStruct, "Plane Heading Degrees True", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITION.RefreshDataStruct, "Pushback State", "Enum", SIMCONNECT_DATATYPE.INT32, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITION.RefreshDataStruct, "Brake Parking Position", "Bool", SIMCONNECT_DATATYPE.INT32, 0, SimConnect.SIMCONNECT_UNUSED);
 
-        simconnect.AddToDataDefinition(DEFINITION.PushBackWait, "Pushback Wait", "Bool", SIMCONNECT_DATATYPE.INT32, 0, SimConnect.SIMCONNECT_UNUSED);
-        simconnect.AddToDataDefinition(DEFINITION.BodyVelocityX, "Velocity Body X", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
-        simconnect.AddToDataDefinition(DEFINITION.BodyVelocityY, "Velocity Body Y", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
-        simconnect.AddToDataDefinition(DEFINITION.BodyVelocityZ, "Velocity Body Z", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITION.PushbackWait, "Pushback Wait", "Bool", SIMCONNECT_DATATYPE.INT32, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITION.VelocityX, "Velocity Body X", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITION.VelocityY, "Velocity Body Y", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITION.VelocityZ, "Velocity Body Z", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
 
-        simconnect.AddToDataDefinition(DEFINITION.BodyRotationVelocityX, "Rotation Velocity Body X", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
-        simconnect.AddToDataDefinition(DEFINITION.BodyRotationVelocityY, "Rotation Velocity Body Y", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
-        simconnect.AddToDataDefinition(DEFINITION.BodyRotationVelocityZ, "Rotation Velocity Body Z", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITION.RotationX, "Rotation Velocity Body X", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITION.RotationY, "Rotation Velocity Body Y", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITION.RotationZ, "Rotation Velocity Body Z", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
 
 
         // Twenty exit slots fill one ExitDataStruct, so this count and the struct size must change
         // together.
         for (uint i = 0; i < 20; i++)
         {
-          simconnect.AddToDataDefinition(DEFINITION.ExitData, string.Format("Exit Type:{0}", i), "Enum", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+          simconnect.AddToDataDefinition(DEFINITION.ExitTypeStruct, string.Format("Exit Type:{0}", i), "Enum", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
         }
         for (uint i = 0; i < 20; i++)
         {
-          simconnect.AddToDataDefinition(DEFINITION.OpenExit, string.Format("Exit Open:{0}", i), "percent over 100", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+          simconnect.AddToDataDefinition(DEFINITION.ExitOpenStruct, string.Format("Exit Open:{0}", i), "percent over 100", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
         }
 
-        simconnect.RegisterDataDefineStruct<RefreshDataStruct>(DEFINITION.Refresh);
-        simconnect.RegisterDataDefineStruct<ExitDataStruct>(DEFINITION.ExitData);
-        simconnect.RegisterDataDefineStruct<ExitDataStruct>(DEFINITION.OpenExit);
+        // SetFuel writes one level to every tank through these eleven datums.
+        foreach (string tank in new[] { "CENTER", "CENTER2", "CENTER3", "LEFT MAIN", "LEFT AUX", "LEFT TIP", "RIGHT MAIN", "RIGHT AUX", "RIGHT TIP", "EXTERNAL1", "EXTERNAL2" })
+        {
+          simconnect.AddToDataDefinition(DEFINITION.SetFuel, "FUEL TANK " + tank + " LEVEL", "percent over 100", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        }
 
-        simconnect.RegisterDataDefineStruct<int>(DEFINITION.PushBackWait);
-        simconnect.RegisterDataDefineStruct<double>(DEFINITION.BodyVelocityX);
-        simconnect.RegisterDataDefineStruct<double>(DEFINITION.BodyVelocityY);
-        simconnect.RegisterDataDefineStruct<double>(DEFINITION.BodyVelocityZ);
-        simconnect.RegisterDataDefineStruct<double>(DEFINITION.BodyRotationVelocityX);
-        simconnect.RegisterDataDefineStruct<double>(DEFINITION.BodyRotationVelocityY);
-        simconnect.RegisterDataDefineStruct<double>(DEFINITION.BodyRotationVelocityZ);
+        simconnect.RegisterDataDefineStruct<RefreshDataStruct>(DEFINITION.RefreshDataStruct);
+        simconnect.RegisterDataDefineStruct<ExitDataStruct>(DEFINITION.ExitTypeStruct);
+        simconnect.RegisterDataDefineStruct<ExitDataStruct>(DEFINITION.ExitOpenStruct);
 
-        simconnect.MapClientEventToSimEvent(TEvents.PUSHBACK, "TOGGLE_PUSHBACK");
-        simconnect.MapClientEventToSimEvent(TEvents.JETWAY, "TOGGLE_JETWAY");
-        simconnect.MapClientEventToSimEvent(TEvents.EXIT, "TOGGLE_AIRCRAFT_EXIT");
-        simconnect.MapClientEventToSimEvent(TEvents.PARKBREAK, "PARKING_BRAKES");
-        simconnect.MapClientEventToSimEvent(TEvents.MARSHAL, "TOGGLE_RAMPTRUCK");
-        simconnect.MapClientEventToSimEvent(TEvents.TUGHDG, "KEY_TUG_HEADING");
-        simconnect.MapClientEventToSimEvent(TEvents.FUEL, "REQUEST_FUEL_KEY");
-        simconnect.MapClientEventToSimEvent(TEvents.LUGGAGE, "REQUEST_LUGGAGE");
-        simconnect.MapClientEventToSimEvent(TEvents.POWER, "REQUEST_POWER_SUPPLY");
-        simconnect.MapClientEventToSimEvent(TEvents.CATERING, "REQUEST_CATERING");
+        simconnect.RegisterDataDefineStruct<int>(DEFINITION.PushbackWait);
+        simconnect.RegisterDataDefineStruct<double>(DEFINITION.VelocityX);
+        simconnect.RegisterDataDefineStruct<double>(DEFINITION.VelocityY);
+        simconnect.RegisterDataDefineStruct<double>(DEFINITION.VelocityZ);
+        simconnect.RegisterDataDefineStruct<double>(DEFINITION.RotationX);
+        simconnect.RegisterDataDefineStruct<double>(DEFINITION.RotationY);
+        simconnect.RegisterDataDefineStruct<double>(DEFINITION.RotationZ);
+
+        simconnect.MapClientEventToSimEvent(TEvents.TOGGLE_PUSHBACK, "TOGGLE_PUSHBACK");
+        simconnect.MapClientEventToSimEvent(TEvents.TOGGLE_JETWAY, "TOGGLE_JETWAY");
+        simconnect.MapClientEventToSimEvent(TEvents.TOGGLE_AIRCRAFT_EXIT, "TOGGLE_AIRCRAFT_EXIT");
+        simconnect.MapClientEventToSimEvent(TEvents.TOGGLE_PARKING_BRAKES, "PARKING_BRAKES");
+        simconnect.MapClientEventToSimEvent(TEvents.TOGGLE_RAMPTRUCK, "TOGGLE_RAMPTRUCK");
+        simconnect.MapClientEventToSimEvent(TEvents.SET_TUG_HEADING, "KEY_TUG_HEADING");
+        simconnect.MapClientEventToSimEvent(TEvents.REQUEST_FUEL, "REQUEST_FUEL_KEY");
+        simconnect.MapClientEventToSimEvent(TEvents.REQUEST_LUGGAGE, "REQUEST_LUGGAGE");
+        simconnect.MapClientEventToSimEvent(TEvents.REQUEST_POWER_SUPPLY, "REQUEST_POWER_SUPPLY");
+        simconnect.MapClientEventToSimEvent(TEvents.REQUEST_CATERING, "REQUEST_CATERING");
 
         // With the CHANGED flag, data arrives only when a value differs from the last report,
         // checked at most once a second.
-        simconnect.RequestDataOnSimObject(DATA_REQUESTS.RefreshData, DEFINITION.Refresh, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
-        simconnect.RequestDataOnSimObject(DATA_REQUESTS.ExitData, DEFINITION.ExitData, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
-        simconnect.RequestDataOnSimObject(DATA_REQUESTS.OpenExit, DEFINITION.OpenExit, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
+        simconnect.RequestDataOnSimObject(DATA_REQUESTS.RefreshDataRequest, DEFINITION.RefreshDataStruct, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
+        simconnect.RequestDataOnSimObject(DATA_REQUESTS.ExitTypeRequest, DEFINITION.ExitTypeStruct, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
+        simconnect.RequestDataOnSimObject(DATA_REQUESTS.ExitOpenRequest, DEFINITION.ExitOpenStruct, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
 
 
-        // Every extra event in the SimData table is mapped and put in Group0, so those events
+        // Every extra event in the SimData table is mapped and put in the Sim group, so those events
         // reach simconnect_OnRecvEvent.
         foreach (Enum x in _curData.Events.Keys)
         {
           simconnect.MapClientEventToSimEvent(x, _curData.Events[x]);
-          simconnect.AddClientEventToNotificationGroup(NOTIFICATION_GROUPS.Group0, x, false);
+          simconnect.AddClientEventToNotificationGroup(NOTIFICATION_GROUPS.Sim, x, false);
         }
-        simconnect.SetNotificationGroupPriority(NOTIFICATION_GROUPS.Group0, SimConnect.SIMCONNECT_GROUP_PRIORITY_HIGHEST);
+        simconnect.SetNotificationGroupPriority(NOTIFICATION_GROUPS.Sim, SimConnect.SIMCONNECT_GROUP_PRIORITY_HIGHEST);
         subscribeToSystemEvent();
 
       }
@@ -246,23 +252,23 @@ namespace CP3D
 
     void subscribeToSystemEvent()
     {
-      simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.AIRCRAFT_LOADED, "AircraftLoaded");
-      simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.SIM, "SimStart");
-      simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.SIM_STOP, "SimStop");
-      simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.FLIGHT_LOADED, "FlightLoaded");
-      simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.FLIGHT_SAVED, "FlightSaved");
+      simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.AIRLOADED, "AircraftLoaded");
+      simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.SIMSTART, "SimStart");
+      simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.SIMSTOP, "SimStop");
+      simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.FLIGHTLOADED, "FlightLoaded");
+      simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.FLIGHTSAVED, "FlightSaved");
 
-      simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.PAUSE, "Pause");
+      simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.PAUSED, "Pause");
 
       simconnect.SubscribeToSystemEvent(SYSTEMEVENTS.FRAME, "FRAME");
 
       // Set initial state of some events
 
-      simconnect.SetSystemEventState(SYSTEMEVENTS.SIM, SIMCONNECT_STATE.OFF);
-      simconnect.SetSystemEventState(SYSTEMEVENTS.SIM_STOP, SIMCONNECT_STATE.OFF);
-      simconnect.SetSystemEventState(SYSTEMEVENTS.AIRCRAFT_LOADED, SIMCONNECT_STATE.OFF);
-      simconnect.SetSystemEventState(SYSTEMEVENTS.FLIGHT_LOADED, SIMCONNECT_STATE.OFF);
-      simconnect.SetSystemEventState(SYSTEMEVENTS.FLIGHT_SAVED, SIMCONNECT_STATE.OFF);
+      simconnect.SetSystemEventState(SYSTEMEVENTS.SIMSTART, SIMCONNECT_STATE.OFF);
+      simconnect.SetSystemEventState(SYSTEMEVENTS.SIMSTOP, SIMCONNECT_STATE.OFF);
+      simconnect.SetSystemEventState(SYSTEMEVENTS.AIRLOADED, SIMCONNECT_STATE.OFF);
+      simconnect.SetSystemEventState(SYSTEMEVENTS.FLIGHTLOADED, SIMCONNECT_STATE.OFF);
+      simconnect.SetSystemEventState(SYSTEMEVENTS.FLIGHTSAVED, SIMCONNECT_STATE.OFF);
       // FRAME stays on so each frame updates SimulationRate. The other system events start off.
       simconnect.SetSystemEventState(SYSTEMEVENTS.FRAME, SIMCONNECT_STATE.ON); 
     }
@@ -285,7 +291,7 @@ namespace CP3D
     {
       switch (recEvent.dwRequestID)
       {
-        case (uint)DATA_REQUESTS.PLANEPath:
+        case (uint)DATA_REQUESTS.ACPath:
           _curData.PlaneAirPath = recEvent.szString;
           FileInfo di = new FileInfo(_curData.PlaneAirPath);
           // aircraft.cfg is taken to sit in the same folder as the reported aircraft file.
@@ -293,9 +299,9 @@ namespace CP3D
           _curData.PlaneAirData = di.Directory.FullName + "\\aircraft.cfg";
           _curData.isFullLoaded = true;
           break;
-        case (uint)DATA_REQUESTS.FRAME:
+        case (uint)DATA_REQUESTS.SimulationRate:
           break;
-        case (uint)DATA_REQUESTS.FLIGHTPath:
+        case (uint)DATA_REQUESTS.FlightLoaded:
           // Only a reply that matches the path passed to LoadFlight marks the flight as loaded.
           // The timer asks for this path every tick.
           if (recEvent.szString == requestFlightPath)
@@ -308,26 +314,26 @@ namespace CP3D
 
     void simconnect_OnRecvEvent(SimConnect sender, SIMCONNECT_RECV_EVENT recEvent)
     {
-      switch ((EVENTS)recEvent.uEventID)
+      switch ((SYSTEMEVENTS)recEvent.uEventID)
       {
-        case EVENTS.FlightSaved:
+        case SYSTEMEVENTS.FLIGHTSAVED:
           RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.FlightSaved, ""));
           break;
-        case EVENTS.FlightLoaded:
+        case SYSTEMEVENTS.FLIGHTLOADED:
           flightLoaded = true;
           break;
-        case EVENTS.PauseState:
+        case SYSTEMEVENTS.PAUSED:
           // The event fires only when the pause value changes, so repeats of the same state raise
           // nothing.
           if (recEvent.dwData != lastPauseState)
           {
             lastPauseState = recEvent.dwData;
             if (recEvent.dwData == 1)
-              RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.PauseON, ""));
+              RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Paused, ""));
             else if (recEvent.dwData == 2)
               RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.PausePosition, ""));
             else
-              RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.PauseOFF, ""));
+              RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Unpaused, ""));
           }
           break;
       }
@@ -335,13 +341,13 @@ namespace CP3D
 
     public void WriteDateAndTime(DateTime utc)
     {
-      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, RTEvents.YEAR, (uint)utc.Year, NOTIF_GROUP.GRP0, 0);
-      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, RTEvents.DOY, (uint)utc.DayOfYear, NOTIF_GROUP.GRP1, 0);
-      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, RTEvents.HOUR, (uint)utc.Hour, NOTIF_GROUP.GRP2, 0);
-      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, RTEvents.MINUTE, (uint)utc.Minute, NOTIF_GROUP.GRP3, 0);
+      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, TEvents.ZULU_YEAR_SET, (uint)utc.Year, NOTIF_GROUP.ZULU_YEAR_SET, 0);
+      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, TEvents.ZULU_DAY_SET, (uint)utc.DayOfYear, NOTIF_GROUP.ZULU_DAY_SET, 0);
+      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, TEvents.ZULU_HOURS_SET, (uint)utc.Hour, NOTIF_GROUP.ZULU_HOURS_SET, 0);
+      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, TEvents.ZULU_MINUTES_SET, (uint)utc.Minute, NOTIF_GROUP.ZULU_MINUTES_SET, 0);
     }
 
-    public void WriteMessage(string message, MessageTypeEnum type = MessageTypeEnum.GREEN, short seconds = 5)
+    public void WriteMessage(string message, MessageTypeEnum type = MessageTypeEnum.Info, short seconds = 5)
     {
 
       try
@@ -351,13 +357,13 @@ namespace CP3D
         SIMCONNECT_TEXT_TYPE stype = SIMCONNECT_TEXT_TYPE.PRINT_BLACK;
         switch (type)
         {
-          case MessageTypeEnum.GREEN: stype = SIMCONNECT_TEXT_TYPE.PRINT_BLUE; break;
-          case MessageTypeEnum.RED: stype = SIMCONNECT_TEXT_TYPE.PRINT_GREEN; break;
-          case MessageTypeEnum.YELLOW: stype = SIMCONNECT_TEXT_TYPE.PRINT_YELLOW; break;
-          case MessageTypeEnum.BLACK: stype = SIMCONNECT_TEXT_TYPE.PRINT_RED; break;
+          case MessageTypeEnum.Info: stype = SIMCONNECT_TEXT_TYPE.PRINT_BLUE; break;
+          case MessageTypeEnum.Success: stype = SIMCONNECT_TEXT_TYPE.PRINT_GREEN; break;
+          case MessageTypeEnum.Warning: stype = SIMCONNECT_TEXT_TYPE.PRINT_YELLOW; break;
+          case MessageTypeEnum.Error: stype = SIMCONNECT_TEXT_TYPE.PRINT_RED; break;
         }
         if (simconnect != null)
-          simconnect.Text(stype, seconds, DEFINITION.Def7, message);
+          simconnect.Text(stype, seconds, DEFINITION.Text, message);
       }
       catch (Exception)
       {
@@ -370,7 +376,7 @@ namespace CP3D
     void simconnect_OnRecvQuit(SimConnect sender, SIMCONNECT_RECV data)
     {
       // Listeners are told before Disconnect drops the connection and stops the timer.
-      RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.MSFSQuit, "quit"));
+      RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.SimStopped, "quit"));
       Disconnect();
     }
     void simconnect_OnRecvException(SimConnect sender, SIMCONNECT_RECV_EXCEPTION data)
@@ -388,16 +394,16 @@ namespace CP3D
       StSim oldSim = _curData.Sim;
       switch ((DATA_REQUESTS)data.dwRequestID)
       {
-        case DATA_REQUESTS.REQUEST_1:
+        case DATA_REQUESTS.Sim:
           _curData.Sim = (StSim)data.dwData[0];
           // A new aircraft name means a new aircraft. The path is asked for again, and isFirstData
           // is reset so its payload stations are set up again.
           if (_curData.Sim.PlaneName != oldSim.PlaneName)
           {
-            simconnect.RequestSystemState(DATA_REQUESTS.PLANEPath, "AircraftLoaded");
+            simconnect.RequestSystemState(DATA_REQUESTS.ACPath, "AircraftLoaded");
             _curData.AircraftName2 = _curData.Sim.PlaneName;
             isFirstData = true;
-            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Loading, _curData.Sim.PlaneName));
+            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.PlaneChanged, _curData.Sim.PlaneName));
             _curData.PlaneEditor = GetPlaneEditor();
           }
 
@@ -414,7 +420,7 @@ namespace CP3D
           if (_curData.Sim.CrashFlag != oldSim.CrashFlag && _curData.Sim.CrashFlag != 0)
           {
             Disconnect();
-            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.CrashDetected, _curData.Sim.CrashFlag));
+            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Crashed, _curData.Sim.CrashFlag));
             return;
           }
 
@@ -422,7 +428,7 @@ namespace CP3D
           if ((_curData.Sim.isSlewActive != oldSim.isSlewActive) && _curData.Sim.isSlewActive)
           {
             Disconnect();
-            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.SlewDetected, _curData.Sim.isSlewActive));
+            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Slew, _curData.Sim.isSlewActive));
             return;
           }
 
@@ -431,30 +437,30 @@ namespace CP3D
           _curData.Sim.SimulationRate = _curData.SimulationRate;
           if (_curData.Sim.SimulationRate != oldSim.SimulationRate)
           {
-            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.SimRateChange, _curData.Sim.SimulationRate));
+            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.SimulationRate, _curData.Sim.SimulationRate));
           }
           break;
-        case DATA_REQUESTS.REQUEST_2:
+        case DATA_REQUESTS.Plane:
           _curData.Plane = (StPlane)data.dwData[0];
           // Vertical speed per minute comes from the per-second world Y velocity. For example, 10
           // per second gives 600.
           _curData.Plane.Vs = _curData.Plane.VelocityWorldY * 60;
           break;
-        case DATA_REQUESTS.REQUEST_AUTOPILOT:
+        case DATA_REQUESTS.AutoPilot:
           _curData.AutoPilot = (StAutoPilot)data.dwData[0];
           break;
-        case DATA_REQUESTS.REQUEST_3:
+        case DATA_REQUESTS.NavCom:
           _curData.NavCom = (StNavCom)data.dwData[0];
           // The transponder arrives as BCD. Writing it as hex digits and reading those back as
           // decimal gives the dialed code, for example 0x1200 (4608) becomes 1200.
           _curData.NavCom.Transponder = uint.Parse(_curData.NavCom.Transponder.ToString("X"));
           break;
         default:
-          if (data.dwRequestID >= (uint)DATA_REQUESTS.PAYLOADSTART)
+          if (data.dwRequestID >= (uint)DATA_REQUESTS.PayloadWeight)
           {
-            // The payload station index is the request id minus PAYLOADSTART, one request per
+            // The payload station index is the request id minus PayloadWeight, one request per
             // station.
-            uint index = data.dwRequestID - (uint)DATA_REQUESTS.PAYLOADSTART;
+            uint index = data.dwRequestID - (uint)DATA_REQUESTS.PayloadWeight;
             _curData.PayloadWeights[index] = (double)data.dwData[0];
             _curData.Payloads.Where(x => x.Number == index).FirstOrDefault().Value = (double)data.dwData[0];
           }
@@ -467,8 +473,8 @@ namespace CP3D
     void timer1_Tick(object sender, ElapsedEventArgs e)
     {
       // Each tick asks again for the sim and plane snapshots of the user aircraft.
-      simconnect.RequestDataOnSimObjectType(DATA_REQUESTS.REQUEST_1, DEFINITIONS.Struct1, 0, SIMCONNECT_SIMOBJECT_TYPE.USER);
-      simconnect.RequestDataOnSimObjectType(DATA_REQUESTS.REQUEST_2, DEFINITIONS.Struct2, 0, SIMCONNECT_SIMOBJECT_TYPE.USER);
+      simconnect.RequestDataOnSimObjectType(DATA_REQUESTS.Sim, DEFINITIONS.Sim, 0, SIMCONNECT_SIMOBJECT_TYPE.USER);
+      simconnect.RequestDataOnSimObjectType(DATA_REQUESTS.Plane, DEFINITIONS.Plane, 0, SIMCONNECT_SIMOBJECT_TYPE.USER);
       if (isFirstData == false)
       {
         // Payload requests start only after InitPayload has run, and stop at 20 stations.
@@ -483,13 +489,22 @@ namespace CP3D
           }
         }
       }
-      simconnect.RequestSystemState(DATA_REQUESTS.FLIGHTPath, "FlightLoaded");
+      simconnect.RequestSystemState(DATA_REQUESTS.FlightLoaded, "FlightLoaded");
     }
 
 
     public bool SetData(Enum defid, double dvalue)
     {
-      return true;
+      bool ret = false;
+      try
+      {
+        simconnect.SetDataOnSimObject(defid, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_DATA_SET_FLAG.DEFAULT, dvalue);
+        ret = true;
+      }
+      catch (Exception)
+      {
+      }
+      return ret;
     }
     void InitPayload(int ns)
     {
@@ -611,6 +626,9 @@ namespace CP3D
       string ret = "KO";
       try
       {
+        // Every tank gets the same level: the volume in gallons over the total capacity.
+        object level = volume / Current.FuelCapacity();
+        simconnect.SetDataOnSimObject(DEFINITION.SetFuel, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_DATA_SET_FLAG.DEFAULT, Enumerable.Repeat(level, 11).ToArray());
         ret = "OK";
       }
       catch (Exception ex)
@@ -666,11 +684,11 @@ namespace CP3D
         simconnect.SetSystemEventState(SYSTEMEVENTS.FRAME, SIMCONNECT_STATE.OFF);
         if (isMinus)
         {
-          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.RATE_DECREASE, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
+          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.SIM_RATE_DECR, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
         }
         else
         {
-          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.RATE_INCREASE, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
+          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.SIM_RATE_INCR, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
         }
         simconnect.SetSystemEventState(SYSTEMEVENTS.FRAME, SIMCONNECT_STATE.ON);
         ret = true;
@@ -688,7 +706,7 @@ namespace CP3D
       try
       {
         simconnect.SetSystemEventState(SYSTEMEVENTS.FRAME, SIMCONNECT_STATE.OFF);
-        // Each RATE_DECREASE halves the rate, so the step count is log2 of the rate. For example,
+        // Each SIM_RATE_DECR halves the rate, so the step count is log2 of the rate. For example,
         // 8x takes 3 steps to reach 1x. Other values send nothing.
         if (_curData.Sim.SimulationRate == 64)
           cnt = 6;
@@ -706,7 +724,7 @@ namespace CP3D
           cnt = 1;
         for (int i = 0; i < cnt; i++)
         {
-          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.RATE_DECREASE, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
+          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.SIM_RATE_DECR, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
         }
         simconnect.SetSystemEventState(SYSTEMEVENTS.FRAME, SIMCONNECT_STATE.ON);
         ret = true;
@@ -723,11 +741,11 @@ namespace CP3D
       {
         if (isPause)
         {
-          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.PAUSE_ON, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.PAUSE, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
         }
         else
         {
-          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.PAUSE_OFF, 0, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.UNPAUSE, 0, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
         }
 
       }
@@ -738,8 +756,8 @@ namespace CP3D
 
     void simconnect_OnRecvAssignedObjectId(SimConnect sender, SIMCONNECT_RECV_ASSIGNED_OBJECT_ID data)
     {
-      // SPAWNOBJECT replies record the id that DespawnLastObject removes.
-      if (data.dwRequestID == (uint)DATA_REQUESTS.SPAWNOBJECT)
+      // AISpawn replies record the id that DespawnLastObject removes.
+      if (data.dwRequestID == (uint)DATA_REQUESTS.AISpawn)
       {
         AiID = data.dwObjectID;
         LastAIaircraftId = AiID;
@@ -809,7 +827,7 @@ namespace CP3D
         };
         // This uses the INITPOSITION definition from initDataRequest. Airspeed 0 places the object
         // without moving it forward.
-        simconnect.SetDataOnSimObject(DEFINITIONS.IniPosition, objectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, initPos);
+        simconnect.SetDataOnSimObject(DEFINITIONS.PlaneInit, objectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, initPos);
         return true;
         
       }
@@ -826,7 +844,7 @@ namespace CP3D
     {
       try
       {
-        simconnect.AIRemoveObject(objectId, DATA_REQUESTS.REMOVEOBJECT);
+        simconnect.AIRemoveObject(objectId, DATA_REQUESTS.AI_DESPAWN);
       }
       catch (Exception)
       {
@@ -848,7 +866,7 @@ namespace CP3D
           OnGround = obj.OnGround,
           Airspeed = obj.Airspeed
         };
-        simconnect.AICreateSimulatedObject(obj.Title, initPos, DATA_REQUESTS.SPAWNOBJECT);
+        simconnect.AICreateSimulatedObject(obj.Title, initPos, DATA_REQUESTS.AISpawn);
       }
       catch (Exception)
       {
@@ -866,7 +884,7 @@ namespace CP3D
         {
           lock (simconnectLock)
           {
-            simconnect.AIRemoveObject(LastAIaircraftId, DATA_REQUESTS.REMOVEOBJECT);
+            simconnect.AIRemoveObject(LastAIaircraftId, DATA_REQUESTS.AI_DESPAWN);
             ret = true;
           }
         }
@@ -886,7 +904,7 @@ namespace CP3D
         {
           // The list is copied into an object array so it is sent as a variable-length waypoint
           // list.
-          simconnect.AddToDataDefinition(DEFINITIONS.AIWaypointList, "AI WAYPOINT LIST", "number", SIMCONNECT_DATATYPE.WAYPOINT, 0, SimConnect.SIMCONNECT_UNUSED);
+          simconnect.AddToDataDefinition(DEFINITIONS.SpawnWaypoints, "AI WAYPOINT LIST", "number", SIMCONNECT_DATATYPE.WAYPOINT, 0, SimConnect.SIMCONNECT_UNUSED);
           SIMCONNECT_DATA_WAYPOINT[] taw = new SIMCONNECT_DATA_WAYPOINT[wpts.Count];
           for (int i = 0; i < wpts.Count; i++)
           {
@@ -901,7 +919,7 @@ namespace CP3D
           }
           object[] data = new object[taw.Length];
           taw.CopyTo(data, 0);
-          simconnect.SetDataOnSimObject(DEFINITIONS.AIWaypointList, objectid, SIMCONNECT_DATA_SET_FLAG.DEFAULT, data);
+          simconnect.SetDataOnSimObject(DEFINITIONS.SpawnWaypoints, objectid, SIMCONNECT_DATA_SET_FLAG.DEFAULT, data);
 
 
         }
@@ -956,8 +974,8 @@ namespace CP3D
         pos.Bank = -1;
         pos.Heading = wp.Course;
         pos.Speed = wp.Speed;
-        // Object 0 is the user aircraft. The fields go in the order of the Position definition.
-        simconnect.SetDataOnSimObject(PrilaVex.DEFINITIONS.Position, 0, SIMCONNECT_DATA_SET_FLAG.DEFAULT, pos);
+        // Object 0 is the user aircraft. The fields go in the order of the PositionData definition.
+        simconnect.SetDataOnSimObject(PrilaVex.DEFINITIONS.PositionData, 0, SIMCONNECT_DATA_SET_FLAG.DEFAULT, pos);
         blrt = true;
       }
       catch (Exception)
