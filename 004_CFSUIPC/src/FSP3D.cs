@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using PrilaVex;
+using CCalsario;
 using GeoCoordinatePortable;
 
 namespace CFSUIPC
@@ -56,14 +57,14 @@ namespace CFSUIPC
         {
             try
             {
-                if (_curData.simType != SimType.XPLANE11)
+                if (_curData.simType != SimType.XPlane)
                 {
                     // The file search result is discarded.
                     Directory.GetFiles(_SimFolder + "\\SimObjects\\Airplanes", _fsuipc.AircraftAIRFile + ".air", SearchOption.AllDirectories);
                 }
                 else
                 {
-                    if (File.Exists(_curData.PlaneAirPath))
+                    if (File.Exists(_curData.PlaneAirData))
                     {
                         _curData.Sim.PlaneName = _fsuipc.SearchValueInACF("P acf/_name");
                         _fsuipc.AircraftName = _curData.Sim.PlaneName;
@@ -93,7 +94,7 @@ namespace CFSUIPC
             {
                 if (_curData == null)
                 {
-                    _curData = new SimData(SimType.UNKNOWN);
+                    _curData = new SimData(SimType.None);
                 }
 
                 _fsuipc = new FSUIPCData();
@@ -107,7 +108,7 @@ namespace CFSUIPC
 
                     // The UDP client is only created when the type is already known as X-Plane at
                     // connect time; a type found later by polling does not create it.
-                    if (_curData?.simType == SimType.XPLANE11)
+                    if (_curData?.simType == SimType.XPlane)
                     {
                         _xpUdp = new XPlaneUdpClient("127.0.0.1", 49000);
                     }
@@ -171,7 +172,7 @@ namespace CFSUIPC
                 }
             }
 
-            // Only the transition to disconnected raises an event, so FSConnectionLost fires once
+            // Only the transition to disconnected raises an event, so SimStopped fires once
             // per loss rather than every second.
             if (_lastConnectionStatus != _fsuipc.IsConnected)
             {
@@ -179,7 +180,7 @@ namespace CFSUIPC
                 {
                     // Invoked without a null check: if nothing subscribed, this throws inside the
                     // timer callback.
-                    RaiseFSEvent(this, new FSEventArgs(FSEventType.FSConnectionLost));
+                    RaiseFSEvent(this, new FSEventArgs(FSEventType.SimStopped));
                 }
                 _lastConnectionStatus = _fsuipc.IsConnected;
 
@@ -198,7 +199,7 @@ namespace CFSUIPC
                 if (_isCrashed == false)
                 {
                     _isCrashed = true;
-                    RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.FSCrashed));
+                    RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Crashed));
                     return;
                 }
             }
@@ -209,7 +210,7 @@ namespace CFSUIPC
             // Unlike crash, slew raises an event on every tick while it stays active.
             if (_fsuipc.Slew)
             {
-                RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.FSSlew));
+                RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Slew));
             }
             // Payload stations are read once when the list is empty; later reloads happen only on
             // an aircraft change below.
@@ -233,17 +234,17 @@ namespace CFSUIPC
             // other versions leave simType unchanged.
             if (!string.IsNullOrEmpty(_fsuipc.XUIPCVersion))
             {
-                _curData.simType = SimType.XPLANE11;
+                _curData.simType = SimType.XPlane;
             }
             else
             {
                 if (_fsuipc.SimulatorVersion == 8 && string.IsNullOrEmpty(_fsuipc.XUIPCVersion))
                 {
-                    _curData.simType = SimType.MSFS2014;
+                    _curData.simType = SimType.FSX;
                 }
                 else if (_fsuipc.SimulatorVersion == 10 && string.IsNullOrEmpty(_fsuipc.XUIPCVersion))
                 {
-                    _curData.simType = SimType.MSFS2020;
+                    _curData.simType = SimType.FS2020;
                 }
             }
 
@@ -307,7 +308,7 @@ namespace CFSUIPC
 
             // For X-Plane a reported version of 8 is stored as 11 so consumers see the X-Plane
             // major version.
-            if (_curData.simType == SimType.XPLANE11 && _curData.SimulatorVersion == 8)
+            if (_curData.simType == SimType.XPlane && _curData.SimulatorVersion == 8)
             {
                 _curData.SimulatorVersion = 11;
             }
@@ -316,7 +317,7 @@ namespace CFSUIPC
             // branch, so this runs once per change.
             if (_curData.Sim.PlaneName != _fsuipc.AircraftName)
             {
-                if (_curData.simType == SimType.XPLANE11)
+                if (_curData.simType == SimType.XPlane)
                 {
                     // X-Plane keeps the folder and the full file path separately;
                     // GetRealAircraftName reads both.
@@ -343,7 +344,7 @@ namespace CFSUIPC
 
 
                     // Only the non-X-Plane path announces the new aircraft through an event.
-                    RaiseFSEvent(this, new FSEventArgs(FSEventType.FSNewAircraftReceived, _curData.Sim.PlaneName));
+                    RaiseFSEvent(this, new FSEventArgs(FSEventType.PlaneChanged, _curData.Sim.PlaneName));
                     _curData.isFullLoaded = true;
                 }
 
@@ -381,11 +382,11 @@ namespace CFSUIPC
                 pauseState = _fsuipc.Paused;
                 if (pauseState == 1)
                 {
-                    RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.FSPaused));
+                    RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Paused));
                 }
                 else
                 {
-                    RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.FSUnPaused));
+                    RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Unpaused));
                 }
             }
         }
@@ -475,7 +476,7 @@ namespace CFSUIPC
         /// </summary>
         public void WriteSimVar(string simVarName, string unit, double value)
         {
-            if (_curData?.simType == SimType.XPLANE11)
+            if (_curData?.simType == SimType.XPlane)
                 return;
 
             if (_fsuipc != null)
@@ -485,19 +486,42 @@ namespace CFSUIPC
         }
         public string SetPayload(string stationname, double weight)
         {
-            var plannedLoad = "";
+            var plannedLoad = "KO";
+            try
+            {
+                Cpayload station = _curData.Payloads.Where(x => x.Name == stationname).FirstOrDefault();
+                if (station != null)
+                {
+                    _fsuipc.WritePayload(station.Number, weight);
+                    plannedLoad = "OK";
+                }
+            }
+            catch (Exception ex)
+            {
+                plannedLoad = "KO:" + ex.Message;
+            }
             return plannedLoad;
         }
         public string SetFuel(double volume)
         {
-            var plannedLoad = "";
+            var plannedLoad = "KO";
+            try
+            {
+                // Every tank gets the same level: the volume in gallons over the total capacity.
+                _fsuipc.WriteFuelLevel(volume / _curData.FuelCapacity());
+                plannedLoad = "OK";
+            }
+            catch (Exception ex)
+            {
+                plannedLoad = "KO:" + ex.Message;
+            }
 
             return plannedLoad;
         }
 
         public void WriteDateAndTime(DateTime utc)
         {
-
+            _fsuipc.WriteDate(utc);
         }
 
         public void WriteMessage(string message, MessageTypeEnum type, short seconds)
@@ -507,9 +531,23 @@ namespace CFSUIPC
             _fsuipc.WriteMessage(message, seconds);
         }
 
+        /// <summary>
+        /// Halves the rate down or doubles it up, as the SimConnect connectors step it; the module
+        /// takes whole rates only, so 1 is the lowest.
+        /// </summary>
         public bool SetSimulationRate(bool isMinus)
         {
-            bool result = true;
+            bool result = false;
+            try
+            {
+                short rate = _fsuipc.SimulationRate;
+                rate = isMinus ? (short)Math.Max(1, rate / 2) : (short)(rate * 2);
+                _fsuipc.WriteSimulationRate(rate);
+                result = true;
+            }
+            catch (Exception)
+            {
+            }
             return result;
         }
 
@@ -564,6 +602,7 @@ namespace CFSUIPC
             bool result = false;
             try
             {
+                _fsuipc.WritePosition(wp);
                 result = true;
 
 
@@ -592,7 +631,7 @@ namespace CFSUIPC
 
         public void PTransmitEvent(PrilaVex.TEvents newEvent, uint data)
         {
-            if (_curData?.simType == SimType.XPLANE11)
+            if (_curData?.simType == SimType.XPlane)
                 return;
 
             if (_fsuipc != null)
@@ -623,7 +662,7 @@ namespace CFSUIPC
 
         public void WriteFSUIPC_FailureFlaps(bool active)
         {
-            if (_curData?.simType == SimType.XPLANE11)
+            if (_curData?.simType == SimType.XPlane)
                 return;
 
             if (_fsuipc != null)
@@ -637,7 +676,7 @@ namespace CFSUIPC
         /// </summary>
         public void WriteXPDataref(string datarefPath, int value)
         {
-            if (_curData?.simType != SimType.XPLANE11)
+            if (_curData?.simType != SimType.XPlane)
                 return;
 
             _xpUdp?.WriteDataRef(datarefPath, value);

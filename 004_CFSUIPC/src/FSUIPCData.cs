@@ -700,7 +700,7 @@ namespace CFSUIPC
         private Offset<byte> overspeedWarning = new Offset<byte>(0x36d);//overspeed warning
         private Offset<short> internationalUnits = new Offset<short>(0xc18);//units type (English/International)
         private Offset<double> eng1FF = new Offset<double>(0x918); //engines fuel flow
-        private Offset<double> eng2FF = new Offset<double>(0x90B);//engines fuel flow
+        private Offset<double> eng2FF = new Offset<double>(0x9B0);//engines fuel flow
         private Offset<double> eng3FF = new Offset<double>(0xA48);//engines fuel flow
         private Offset<double> eng4FF = new Offset<double>(0xAE0);//engines fuel flow
         private Offset<int> avionics = new Offset<int>(0x2e80);
@@ -1066,9 +1066,9 @@ namespace CFSUIPC
                 // This must follow the level assignments above, which it reads.
                 FuelTotalGallons = ComputeFuelTotalGallons();
                 Eng1FF = eng1FF.Value;
-                Eng2FF = eng1FF.Value;
-                Eng3FF = eng1FF.Value;
-                Eng4FF = eng1FF.Value;
+                Eng2FF = eng2FF.Value;
+                Eng3FF = eng3FF.Value;
+                Eng4FF = eng4FF.Value;
                 FSUIPCConnection.Process("FlapsLevel"); //for determination of flaps Level
                 // 16383 is full travel, so 8192 gives about 0.5. Gear percent uses the same scale.
                 FlapsLevel = Convert.ToDouble(FlapsLevelOffset.Value) / 16383.0;
@@ -1173,8 +1173,7 @@ namespace CFSUIPC
  
         }
         /// <summary>
-        /// Returns null when the sim reports no stations, and an empty list when the buffer is too
-        /// short. Each station is 48 bytes: a double at the start and a 16-byte name at byte 32.
+        /// Returns an empty list when the sim reports no stations or the buffer is too short. Each station is 48 bytes: a double at the start and a 16-byte name at byte 32.
         /// </summary>
         public List<Cpayload> GetPayloadsFromSim() // method to read Payloads
         {
@@ -1184,7 +1183,7 @@ namespace CFSUIPC
             {
                 int i;
                 int numberPayloads = payloadsCount.Value;
-                if (numberPayloads < 1) { return null; }
+                if (numberPayloads < 1) { return mylist; }
                 byte[] myarrayGiven = payloadStations.Value;
 
                // The length must cover the name of the last station. With 60 stations this is 32 +
@@ -1197,8 +1196,9 @@ namespace CFSUIPC
                         Cpayload mypayload = new Cpayload() { Number = i, Value = BitConverter.ToDouble(payloadStations.Value, i * 48) };
                         string charNameEnd=Encoding.UTF8.GetString(myarrayGiven, 32 + (i * 48), 16);
                         // A name with no terminator gives -1, and Substring then throws. The catch
-                        // below returns the stations already added.
-                        int charPosEnd = charNameEnd.IndexOf("\0");
+                        // below returns the stations already added. The char search is ordinal:
+                        // a culture search for "\0" ignores it and answers 0.
+                        int charPosEnd = charNameEnd.IndexOf('\0');
                         mypayload.Name = charNameEnd.Substring(0, charPosEnd).ToLower();
                         // Names are lowercased first. The crew test runs before the passenger
                         // test, so a name matching both is crew, and anything unmatched is cargo.
@@ -1339,6 +1339,50 @@ namespace CFSUIPC
         public void WriteFailureSimVar(string simVarName, double value)
         {
         }
+
+        /// <summary>
+        /// Writes the weight in pounds of one payload station, a double at the start of its
+        /// 48-byte block.
+        /// </summary>
+        public void WritePayload(int station, double weight)
+        {
+            if (payloadStationsToWrite[station] == null)
+            {
+                payloadStationsToWrite[station] = new Offset<double>("PayloadStation", 0x1400 + 48 * station);
+            }
+            payloadStationsToWrite[station].Value = weight;
+            FSUIPCConnection.Process("PayloadStation");
+        }
+
+        /// <summary>
+        /// Sets every tank to the same level, a fraction of its capacity (scaled by 2^23 as read).
+        /// </summary>
+        public void WriteFuelLevel(double level)
+        {
+            int value = (int)(level * 8388608.0);
+            foreach (Offset<int> tank in new[] { fuelCentreLevel, fuelCentreLevel2, fuelCentreLevel3, fuelExternalevel1, fuelExternalLevel2,
+                fuelLeftAuxLevel, fuelLeftMainLevel, fuelLeftTipLevel, fuelRightAuxLevel, fuelRightMainLevel, fuelRightTipLevel })
+            {
+                tank.Value = value;
+            }
+            FSUIPCConnection.Process("Payloads");
+        }
+
+        /// <summary>
+        /// Moves the user aircraft: position, altitude in metres, heading and ground speed, in the
+        /// units the offsets are read in.
+        /// </summary>
+        public void WritePosition(GeoCoordinatePortable.GeoCoordinate wp)
+        {
+            airplaneLatitude.Value = (long)(wp.Latitude * 10001750.0 * 65536.0 * 65536.0 / 90.0);
+            airplaneLongitude.Value = (long)(wp.Longitude * 65536.0 * 65536.0 * 65536.0 * 65536.0 / 360.0);
+            airplaneAltitude1.Value = (long)(wp.Altitude * 65536.0 * 65536.0);
+            airplanePitch.Value = 0;
+            airplaneBank.Value = (int)(-1 * 4.294967296E+09 / 360);
+            airplaneHeading.Value = (int)(uint)(wp.Course * 4.294967296E+09 / 360);
+            airplaneAirSpeed.Value = (int)wp.Speed;
+            FSUIPCConnection.Process("WritePos");
+        }
         /// <summary>
         /// Writes a message/text to the black banner in the upper left corner of the MSFC and FSX sims
         /// </summary>
@@ -1415,12 +1459,12 @@ namespace CFSUIPC
             {
                 { TEvents.Beacon,           66096 },
                 { TEvents.strobe,           66097 },
-                { TEvents.landingLight,     66098 },
+                { TEvents.KEY_LANDING_LIGHTS_TOGGLE,     66098 },
                 { TEvents.taxiLight,        66099 },
                 { TEvents.navLight,         66100 },
                 { TEvents.logoLight,        66101 },
                 { TEvents.spoiler,          66102 },
-                { TEvents.Parkingbrake,     66103 },
+                { TEvents.TOGGLE_PARKING_BRAKES,     66103 },
                 { TEvents.AP,               66104 },
                 { TEvents.IrsBonusToggle,   66105 },
             };
