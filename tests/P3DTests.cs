@@ -110,8 +110,10 @@ namespace SimLayer.Tests
             sc.LoadFlight("c:\\flights\\a.fxml");
             Pump(() => (bool)loaded.GetValue(sc));
 
+            sc.Stop();
             sc.LoadFlight("c:\\flights\\b.fxml");
             SimConnectSimulator.FlightLoaded = "c:\\flights\\other.fxml";
+            sc.Start();
             Wait.For(sc.ReceiveSimConnectMessage, 1500);
             Assert.False((bool)loaded.GetValue(sc));
         }
