@@ -360,22 +360,24 @@ namespace SimLayer.Tests
             double got = 0, other = 0;
             Open();
             sc.MobiFlight.RegisterLVar("A32NX_X", v => got = v);
-            Pump(() => AreaText("MobiFlight.Command") == "MF.Clients.Add.SmartCIP");
+            Pump(() => AreaText("MobiFlight.Command").StartsWith("MF.Clients.Add."));
 
-            SimConnectSimulator.WriteClientData("MobiFlight.Response", Encoding.UTF8.GetBytes("MF.Clients.Add.SmartCIP.Finished\0"));
+            // The bridge answers the client by the name it registered under.
+            string client = AreaText("MobiFlight.Command").Substring("MF.Clients.Add.".Length);
+            SimConnectSimulator.WriteClientData("MobiFlight.Response", Encoding.UTF8.GetBytes($"MF.Clients.Add.{client}.Finished\0"));
             Pump(() => sc.MobiFlight.IsReady);
-            Assert.Equal("MF.SimVars.Add.(L:A32NX_X, Number)", AreaText("SmartCIP.Command"));
-            SimConnectSimulator.WriteClientData("SmartCIP.LVars", BitConverter.GetBytes(3.5f));
+            Assert.Equal("MF.SimVars.Add.(L:A32NX_X, Number)", AreaText(client + ".Command"));
+            SimConnectSimulator.WriteClientData(client + ".LVars", BitConverter.GetBytes(3.5f));
             Pump(() => got == 3.5);
 
             sc.MobiFlight.SetLVar("A32NX_Y", 1.5);
-            Assert.Equal("MF.SimVars.Set.1.5 (>L:A32NX_Y, Number)", AreaText("SmartCIP.Command"));
+            Assert.Equal("MF.SimVars.Set.1.5 (>L:A32NX_Y, Number)", AreaText(client + ".Command"));
             sc.MobiFlight.Execute("1 (>K:TOGGLE_BEACON_LIGHTS)");
-            Assert.Equal("MF.SimVars.Set.1 (>K:TOGGLE_BEACON_LIGHTS)", AreaText("SmartCIP.Command"));
+            Assert.Equal("MF.SimVars.Set.1 (>K:TOGGLE_BEACON_LIGHTS)", AreaText(client + ".Command"));
 
             sc.MobiFlight.ClearLVars();
             sc.MobiFlight.RegisterLVar("B", v => other = v);
-            SimConnectSimulator.WriteClientData("SmartCIP.LVars", BitConverter.GetBytes(7f));
+            SimConnectSimulator.WriteClientData(client + ".LVars", BitConverter.GetBytes(7f));
             Pump(() => other == 7);
             Assert.Equal(3.5, got);
         }

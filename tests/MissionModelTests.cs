@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using GeoCoordinatePortable;
 using WCoreWS.Models;
 using WMission;
@@ -46,7 +47,7 @@ namespace SimLayer.Tests
             {
                 var mission = new LMission { Id = 5, Title = "Alps" };
                 mission.Save(Sample());
-                string file = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "\\SmartCIP\\ApplicationData\\Missions\\Mission_5\\mission_5.json";
+                string file = Directory.GetFiles(dir.Path, "*", SearchOption.AllDirectories).Single(f => f.EndsWith("Mission_5\\mission_5.json"));
 
                 LMission loaded = LMission.LoadFromFile(file);
 
