@@ -42,6 +42,7 @@ namespace SimLayer.Tests
         {
             using var dir = new TempDir();
             string home = Environment.GetEnvironmentVariable("HOME");
+            Directory.CreateDirectory(Path.Combine(dir.Path, "home", "Documents"));
             Environment.SetEnvironmentVariable("HOME", Path.Combine(dir.Path, "home"));
             try
             {
