@@ -198,10 +198,11 @@ namespace CP3D
           simconnect.AddToDataDefinition(DEFINITION.ExitOpenStruct, string.Format("Exit Open:{0}", i), "percent over 100", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
         }
 
-        // SetFuel writes one level to every tank through these eleven datums.
-        foreach (string tank in new[] { "CENTER", "CENTER2", "CENTER3", "LEFT MAIN", "LEFT AUX", "LEFT TIP", "RIGHT MAIN", "RIGHT AUX", "RIGHT TIP", "EXTERNAL1", "EXTERNAL2" })
+        // SetFuel writes one level to every tank through the eleven tank level variables of
+        // VarDefs, in their order.
+        foreach (SimVarDef level in _curData.VarDefs.Where(x => x.Name.StartsWith("FUEL TANK") && x.Name.EndsWith(" LEVEL")))
         {
-          simconnect.AddToDataDefinition(DEFINITION.SetFuel, "FUEL TANK " + tank + " LEVEL", "percent over 100", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+          simconnect.AddToDataDefinition(DEFINITION.SetFuel, level.Name, level.Unit, SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
         }
 
         simconnect.RegisterDataDefineStruct<RefreshDataStruct>(DEFINITION.RefreshDataStruct);
