@@ -19,7 +19,7 @@ namespace SimLayer.Tests
             "station_load.1 = \"180, 0, 0, 0, Passenger Row 1, 2\"\nstation_load.2 = \"50, 0, 0, 0, Front Baggage, 3\"\n";
         readonly TempDir dir = new TempDir();
         readonly SimConnectFS2 sc = new SimConnectFS2();
-        readonly List<FSEventArgs> raised = new List<FSEventArgs>();
+        readonly EventLog events = new EventLog();
 
         public FS2020Tests()
         {
@@ -50,15 +50,11 @@ namespace SimLayer.Tests
             sc.SetSimFolders(Community, Path.Combine(dir.Path, "root"));
             sc.SetWindowHandle(IntPtr.Zero);
             Assert.Equal("OK", sc.Connect());
-            sc.RaiseFSEvent += (s, e) => { lock (raised) raised.Add(e); };
+            events.Listen(sc);
             sc.Start();
         }
 
         void Pump(Func<bool> condition) => Wait.Until(sc.ReceiveSimConnectMessage, condition);
-
-        bool Raised(FSEventType type) { lock (raised) return raised.Any(e => e.Event == type); }
-
-        List<FSEventType> RaisedTypes() { lock (raised) return raised.Select(e => e.Event).ToList(); }
 
         static string AreaText(string name)
         {
@@ -150,28 +146,26 @@ namespace SimLayer.Tests
             SimConnectSimulator.SystemEvent("Paused");
             SimConnectSimulator.SystemEvent("SimStart");
 
-            Pump(() => RaisedTypes().Count(t => t != FSEventType.PlaneChanged) == 4);
+            Pump(() => events.Types().Count(t => t != FSEventType.PlaneChanged) == 4);
             Wait.For(sc.ReceiveSimConnectMessage, 200);
 
             Assert.Equal(new[] { FSEventType.Unpaused, FSEventType.PausedActive, FSEventType.Paused, FSEventType.Paused },
-                RaisedTypes().Where(t => t != FSEventType.PlaneChanged));
+                events.Types().Where(t => t != FSEventType.PlaneChanged));
         }
 
         [Fact]
         public void AircraftAndSimulationRateChangesAreRaised()
         {
             Open();
-            Pump(() => Raised(FSEventType.PlaneChanged));
+            Pump(() => events.Count(FSEventType.PlaneChanged) > 0);
             SimConnectSimulator.Set("TITLE", "Airbus A320");
             SimConnectSimulator.Set("SIMULATION RATE", 2);
 
-            Pump(() => Raised(FSEventType.SimulationRate));
+            Pump(() => events.Count(FSEventType.SimulationRate) > 0);
 
-            lock (raised)
-            {
-                Assert.Equal("Airbus A320", raised.Last(e => e.Event == FSEventType.PlaneChanged).Value);
-                Assert.Equal(2, raised.Single(e => e.Event == FSEventType.SimulationRate).Value);
-            }
+            Assert.Equal("Airbus A320", events.LastValue(FSEventType.PlaneChanged));
+            Assert.Equal(1, events.Count(FSEventType.SimulationRate));
+            Assert.Equal(2, events.LastValue(FSEventType.SimulationRate));
         }
 
         [Theory]
@@ -182,7 +176,7 @@ namespace SimLayer.Tests
             SimConnectSimulator.Set(variable, 1);
             Open();
 
-            Pump(() => Raised(expected));
+            Pump(() => events.Count(expected) > 0);
 
             sc.SetPause(true);
             Assert.Empty(SimConnectSimulator.TransmittedEvents);
@@ -193,7 +187,7 @@ namespace SimLayer.Tests
         {
             Open();
             SimConnectSimulator.Quit();
-            Pump(() => Raised(FSEventType.SimStopped));
+            Pump(() => events.Count(FSEventType.SimStopped) > 0);
             sc.SetPause(true);
             Assert.Empty(SimConnectSimulator.TransmittedEvents);
         }

@@ -16,7 +16,7 @@ namespace SimLayer.Tests
     public class FsuipcTests : IDisposable
     {
         readonly TempDir dir = new TempDir();
-        readonly List<FSEventArgs> raised = new List<FSEventArgs>();
+        readonly EventLog events = new EventLog();
         FSP3D fs;
 
         public FsuipcTests()
@@ -60,13 +60,11 @@ namespace SimLayer.Tests
         {
             fs = new FSP3D(type);
             fs.SetSimFolder(dir.Path);
-            fs.RaiseFSEvent += (s, e) => { lock (raised) raised.Add(e); };
+            events.Listen(fs);
             Assert.Equal("OK", fs.Connect());
         }
 
         static void Until(Func<bool> condition) => Wait.Until(() => { }, condition);
-
-        int Count(FSEventType type) { lock (raised) return raised.Count(e => e.Event == type); }
 
         [Fact]
         public void ConnectPollsPositionSpeedsWeightsFuelStationsTransponderAndTime()
@@ -164,9 +162,9 @@ namespace SimLayer.Tests
             Open();
             Until(() => fs.Current.Sim.PlaneName == "Cessna 172");
             FSUIPCSimulator.Running = false;
-            Until(() => Count(FSEventType.SimStopped) == 1);
+            Until(() => events.Count(FSEventType.SimStopped) == 1);
             Wait.For(() => { }, 2200);
-            Assert.Equal(1, Count(FSEventType.SimStopped));
+            Assert.Equal(1, events.Count(FSEventType.SimStopped));
         }
 
         [Fact]
@@ -174,26 +172,26 @@ namespace SimLayer.Tests
         {
             Poke<short>(0x840, 1);
             Open();
-            Until(() => Count(FSEventType.Crashed) == 1);
+            Until(() => events.Count(FSEventType.Crashed) == 1);
             Wait.For(() => { }, 1500);
-            Assert.Equal(1, Count(FSEventType.Crashed));
+            Assert.Equal(1, events.Count(FSEventType.Crashed));
 
             Poke<short>(0x840, 0);
             Poke<short>(0x5DC, 1);
-            Until(() => Count(FSEventType.Slew) == 2);
+            Until(() => events.Count(FSEventType.Slew) == 2);
         }
 
         [Fact]
         public void NewAircraftAndPauseChangesAreRaised()
         {
             Open();
-            Until(() => Count(FSEventType.PlaneChanged) == 1);
+            Until(() => events.Count(FSEventType.PlaneChanged) == 1);
             Poke(0x3D00, "Beech Baron", 256);
             Poke<short>(0x264, 1);
-            Until(() => Count(FSEventType.Paused) == 1 && Count(FSEventType.PlaneChanged) == 2);
+            Until(() => events.Count(FSEventType.Paused) == 1 && events.Count(FSEventType.PlaneChanged) == 2);
             Poke<short>(0x264, 0);
-            Until(() => Count(FSEventType.Unpaused) == 1);
-            lock (raised) Assert.Equal("Beech Baron", raised.Last(e => e.Event == FSEventType.PlaneChanged).Value);
+            Until(() => events.Count(FSEventType.Unpaused) == 1);
+            Assert.Equal("Beech Baron", events.LastValue(FSEventType.PlaneChanged));
         }
 
         [Fact]

@@ -20,7 +20,7 @@ namespace SimLayer.Tests
             "station_name.0 = \"Pilot\"\nstation_name.1 = \"Passenger Row 1\"\nstation_name.2 = \"Cargo Hold\"\n";
         readonly TempDir dir = new TempDir();
         readonly SimConnectP3D sc = new SimConnectP3D();
-        readonly List<FSEventArgs> raised = new List<FSEventArgs>();
+        readonly EventLog events = new EventLog();
 
         public P3DTests()
         {
@@ -41,13 +41,11 @@ namespace SimLayer.Tests
         {
             sc.SetWindowHandle(IntPtr.Zero);
             Assert.Equal("OK", sc.Connect());
-            sc.RaiseFSEvent += (s, e) => { lock (raised) raised.Add(e); };
+            events.Listen(sc);
             sc.Start();
         }
 
         void Pump(Func<bool> condition) => Wait.Until(sc.ReceiveSimConnectMessage, condition);
-
-        List<FSEventType> RaisedTypes() { lock (raised) return raised.Select(e => e.Event).ToList(); }
 
         void PollStations()
         {
@@ -123,25 +121,23 @@ namespace SimLayer.Tests
         {
             Open();
             foreach (uint state in new uint[] { 1, 1, 2, 0, 0 }) SimConnectSimulator.SystemEvent("Pause", state);
-            Pump(() => RaisedTypes().Contains(FSEventType.Unpaused));
+            Pump(() => events.Types().Contains(FSEventType.Unpaused));
             Wait.For(sc.ReceiveSimConnectMessage, 200);
             Assert.Equal(new[] { FSEventType.Paused, FSEventType.PausePosition, FSEventType.Unpaused },
-                RaisedTypes().Where(t => t != FSEventType.PlaneChanged));
+                events.Types().Where(t => t != FSEventType.PlaneChanged));
         }
 
         [Fact]
         public void AircraftAndRateChangesAreRaised()
         {
             Open();
-            Pump(() => RaisedTypes().Contains(FSEventType.PlaneChanged));
+            Pump(() => events.Types().Contains(FSEventType.PlaneChanged));
             SimConnectSimulator.Set("TITLE", "Beech Baron");
             SimConnectSimulator.SystemEvent("Frame", simSpeed: 2);
-            Pump(() => RaisedTypes().Contains(FSEventType.SimulationRate));
-            lock (raised)
-            {
-                Assert.Equal("Beech Baron", raised.Last(e => e.Event == FSEventType.PlaneChanged).Value);
-                Assert.Equal(2, raised.Single(e => e.Event == FSEventType.SimulationRate).Value);
-            }
+            Pump(() => events.Types().Contains(FSEventType.SimulationRate));
+            Assert.Equal("Beech Baron", events.LastValue(FSEventType.PlaneChanged));
+            Assert.Equal(1, events.Count(FSEventType.SimulationRate));
+            Assert.Equal(2, events.LastValue(FSEventType.SimulationRate));
         }
 
         [Theory]
@@ -151,7 +147,7 @@ namespace SimLayer.Tests
         {
             SimConnectSimulator.Set(variable, 1);
             Open();
-            Pump(() => RaisedTypes().Contains(expected));
+            Pump(() => events.Types().Contains(expected));
             sc.SetPause(true);
             Assert.Empty(SimConnectSimulator.TransmittedEvents);
         }
@@ -163,8 +159,8 @@ namespace SimLayer.Tests
             SimConnectSimulator.SystemEvent("FlightSaved");
             SimConnectSimulator.SystemEvent("FlightLoaded");
             SimConnectSimulator.Quit();
-            Pump(() => RaisedTypes().Contains(FSEventType.SimStopped));
-            Assert.DoesNotContain(FSEventType.FlightSaved, RaisedTypes());
+            Pump(() => events.Types().Contains(FSEventType.SimStopped));
+            Assert.DoesNotContain(FSEventType.FlightSaved, events.Types());
             sc.SetPause(true);
             Assert.Empty(SimConnectSimulator.TransmittedEvents);
         }
