@@ -48,6 +48,8 @@ namespace SimLayer.Tests
             Assert.Equal(-4.812, CNav.NormTemp(15, 10000), 6);
             Assert.Equal(3600, CNav.TimeToGo(115.0779, 100), 0);
             Assert.Equal(100, CNav.VVI(120, 0.5), 6);
+            Assert.Equal(661.85, CNav.Mach2TAS(1, 15), 2);
+            Assert.Equal(551.54, CNav.Mach2IAS(1, 15, 10000), 2);
         }
 
         [Fact]

@@ -58,7 +58,7 @@ namespace PrilaVex
 		}
 		static public double Mach2TAS(double mach,double tempc)
 		{
-			double tas=39.0*Math.Sqrt(tempc+237.0);
+			double tas=39.0*Math.Sqrt(tempc+273.0);
 			tas = mach*tas;
 			 return tas;
 		}
@@ -77,7 +77,7 @@ namespace PrilaVex
 		}
 		static public double Mach2IAS(double mach,double tempc,double alt)
 		{
-			double tas = 39* Math.Sqrt(tempc+237);
+			double tas = 39* Math.Sqrt(tempc+273);
 			return TAS2IAS(mach*tas,alt);
 			
 		}
