@@ -68,7 +68,7 @@ namespace SimLayer.Tests
         {
             SimConnectSimulator.Set("PLANE LATITUDE", 45.5);
             SimConnectSimulator.Set("VERTICAL SPEED", 10);
-            SimConnectSimulator.Set("BRAKE INDICATOR", 1);
+            SimConnectSimulator.Set("BRAKE PARKING INDICATOR", 1);
             SimConnectSimulator.Set("TRANSPONDER CODE:1", 0x1200);
             SimConnectSimulator.Set("AUTOPILOT MASTER", 1);
             SimConnectSimulator.Set("COM ACTIVE FREQUENCY:1", 118.5);

@@ -471,7 +471,7 @@ namespace PrilaVex
       VarDefs.Add(new SimVarDef(189, DEFINITIONS.Plane, "FLAPS HANDLE PERCENT", "percent over 100", SC_DATATYPE.FLOAT64));
       VarDefs.Add(new SimVarDef(190, DEFINITIONS.Plane, "GEAR TOTAL PCT EXTENDED", "percent over 100", SC_DATATYPE.FLOAT64));
       VarDefs.Add(new SimVarDef(191, DEFINITIONS.Plane, "VERTICAL SPEED", "feet per second", SC_DATATYPE.FLOAT64));
-      VarDefs.Add(new SimVarDef(192, DEFINITIONS.Plane, "BRAKE INDICATOR", "Number", SC_DATATYPE.INT32));
+      VarDefs.Add(new SimVarDef(192, DEFINITIONS.Plane, "BRAKE PARKING INDICATOR", "Bool", SC_DATATYPE.INT32));
       VarDefs.Add(new SimVarDef(193, DEFINITIONS.Plane, "G FORCE", "GForce", SC_DATATYPE.FLOAT64));
       VarDefs.Add(new SimVarDef(194, DEFINITIONS.Plane, "GENERAL ENG RPM:1", "rpm", SC_DATATYPE.FLOAT64));
       VarDefs.Add(new SimVarDef(195, DEFINITIONS.Plane, "GENERAL ENG RPM:2", "rpm", SC_DATATYPE.FLOAT64));
