@@ -255,8 +255,7 @@ namespace SimLayer.Tests
             Assert.False(sc.SetData(DEFINITION.PushbackWait, 0));
         }
 
-        [Fact]
-        public void SetPayloadWritesEveryStationUnlessPastMaxGrossWeight()
+        void PollStations()
         {
             LooseAircraft("[GENERAL]\n");
             SimConnectSimulator.Set("PAYLOAD STATION COUNT", 3);
@@ -265,12 +264,29 @@ namespace SimLayer.Tests
             for (int i = 1; i <= 3; i++) SimConnectSimulator.Set("PAYLOAD STATION WEIGHT:" + i, 100.0 * i);
             Open();
             Pump(() => sc.Current.PayloadWeights?.Length == 3 && sc.Current.PayloadWeights[2] == 300);
+        }
+
+        static IEnumerable<object> SimStationWeights => Enumerable.Range(1, 3).Select(i => SimConnectSimulator.Get("PAYLOAD STATION WEIGHT:" + i));
+
+        [Fact]
+        public void SetPayloadWritesEveryStationUnlessPastMaxGrossWeight()
+        {
+            PollStations();
 
             Assert.Equal("OK", sc.SetPayload("frontbaggage", 250.7));
-            Assert.Equal(new object[] { 100, 200, 250 }, Enumerable.Range(1, 3).Select(i => SimConnectSimulator.Get("PAYLOAD STATION WEIGHT:" + i)));
+            Assert.Equal(new object[] { 100, 200, 250 }, SimStationWeights);
 
             Assert.Equal("KO:Poids maxi.atteint", sc.SetPayload("frontbaggage", 3800));
             Assert.Equal(250, SimConnectSimulator.Get("PAYLOAD STATION WEIGHT:3"));
+        }
+
+        [Fact]
+        public void SecondSetPayloadKeepsTheStationTheFirstSet()
+        {
+            PollStations();
+            Assert.Equal("OK", sc.SetPayload("passengerrow1", 440));
+            Assert.Equal("OK", sc.SetPayload("frontbaggage", 1500));
+            Assert.Equal(new object[] { 100, 440, 1500 }, SimStationWeights);
         }
 
         [Fact]

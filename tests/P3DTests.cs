@@ -55,6 +55,8 @@ namespace SimLayer.Tests
             Pump(() => sc.Current.PayloadWeights?.Length == 3 && sc.Current.PayloadWeights[2] == 300);
         }
 
+        static IEnumerable<object> SimStationWeights => Enumerable.Range(1, 3).Select(i => SimConnectSimulator.Get("PAYLOAD STATION WEIGHT:" + i));
+
         [Fact]
         public void ConnectPollsSimAndPlaneThenDisconnects()
         {
@@ -217,8 +219,18 @@ namespace SimLayer.Tests
             PollStations();
 
             Assert.Equal("OK", sc.SetPayload("passengerrow1", 150));
-            Assert.Equal(new object[] { 100, 150, 300 }, Enumerable.Range(1, 3).Select(i => SimConnectSimulator.Get("PAYLOAD STATION WEIGHT:" + i)));
+            Assert.Equal(new object[] { 100, 150, 300 }, SimStationWeights);
             Assert.Equal("KO:Poids maxi.atteint", sc.SetPayload("passengerrow1", 1200));
+        }
+
+        [Fact]
+        public void SecondSetPayloadKeepsTheStationTheFirstSet()
+        {
+            SimConnectSimulator.Set("MAX GROSS WEIGHT", 2000);
+            PollStations();
+            Assert.Equal("OK", sc.SetPayload("passengerrow1", 150));
+            Assert.Equal("OK", sc.SetPayload("cargohold", 250));
+            Assert.Equal(new object[] { 100, 150, 250 }, SimStationWeights);
         }
 
         [Fact]

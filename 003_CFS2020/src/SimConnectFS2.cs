@@ -888,6 +888,8 @@ namespace CFS2020
                     return "KO:Poids maxi.atteint";
 
                 simconnect.SetDataOnSimObject(DEFINITIONS.SetPayload, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_DATA_SET_FLAG.DEFAULT, p);
+                for (int i = 0; i < p.Payloads.Length && i < 20; i++)
+                    if (Current.PayloadNames[i] == stationname) Current.PayloadWeights[i] = weight;
                 ret = "OK";
             }
             catch (Exception)

@@ -613,6 +613,8 @@ namespace CP3D
         // -1000, so "KO" is returned.
         if ((Current.Sim.MaxGrossWeight - Current.Sim.FuelTotalQuantityWeight - totalOtherWeight) < 0) return "KO:Poids maxi.atteint";
         simconnect.SetDataOnSimObject(DEFINITIONS.SetPayload, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_DATA_SET_FLAG.DEFAULT, st);
+        for (int istation = 0; istation < st.Payloads.Length && istation < 20; istation++)
+          if (Current.PayloadNames[istation] == stationname) Current.PayloadWeights[istation] = weight;
         ret = "OK";
       }
       catch (Exception)
