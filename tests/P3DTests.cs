@@ -16,7 +16,7 @@ namespace SimLayer.Tests
     public class P3DTests : IDisposable
     {
         const string AircraftCfg = "[GENERAL]\nui_createdby = \"Lockheed Martin\"\n[fuel]\nLeftMain = -1, 0, 0, 30, 0\nRightMain = 1, 0, 0, 30, 0\n" +
-            "[WEIGHT_AND_BALANCE]\nstation_load.0 = \"170, 1.0, 0, 0, Pilot\"\nstation_load.1 = \"180, 0, 0, 0, Passenger Row 1\"\nstation_load.2 = \"50, 0, 0, 0, Cargo Hold\"\n" +
+            "[WEIGHT_AND_BALANCE]\nstation_load.0 = \"170, -4, -1, 0\"\nstation_load.1 = \"180, 0, 0, 0\"\nstation_load.2 = \"50, 0, 0, 0\"\n" +
             "station_name.0 = \"Pilot\"\nstation_name.1 = \"Passenger Row 1\"\nstation_name.2 = \"Cargo Hold\"\n";
         readonly TempDir dir = new TempDir();
         readonly SimConnectP3D sc = new SimConnectP3D();
@@ -97,6 +97,7 @@ namespace SimLayer.Tests
             Assert.Equal("Lockheed Martin", sc.Current.PlaneEditor);
             Assert.Equal(new[] { "pilot:crew:170", "passengerrow1:pax:180", "cargohold:cargo:50" },
                 sc.Current.Payloads.Select(p => $"{p.Name}:{p.Class}:{p.InitialValue}"));
+            Assert.Equal(new[] { "pilot", "passengerrow1", "cargohold" }, sc.Current.PayloadNames);
             Assert.Equal(new[] { 100.0, 200.0, 300.0 }, sc.Current.PayloadWeights);
             Assert.Equal(300, sc.Current.Payloads[2].Value);
             Assert.Equal(new[] { "LeftMain:30", "RightMain:0" }, sc.Current.Tanks.Select(t => $"{t.Name}:{t.Capacity}"));

@@ -561,10 +561,9 @@ namespace CP3D
           // The first field is the weight. If it cannot be parsed, the initial value is 0.
           double.TryParse(vals[0], out val);
           pay.InitialValue = val;
+          // PayloadNames takes the station's resolved name, in load-line order.
+          _curData.PayloadNames[cnt++] = pay.Name;
         }
-        // This overwrites PayloadNames in load-line order, so the names SetPayload matches come
-        // from station_load entries.
-        _curData.PayloadNames[cnt++] = vals[vals.Length - 1].ToLower().Replace(" ", "");
       }
       _curData.GetTanks();
 
