@@ -277,6 +277,8 @@ namespace SimLayer.Tests
             Assert.Equal(47.1, position.Latitude);
             Assert.Equal(1u, position.OnGround);
             Assert.Equal(0u, position.Airspeed);
+            sc.UpdateTrafficAircraftVelocity(id, new TrafficVelocityData { VelocityWorldX = 3, VelocityWorldZ = 4, GroundVelocity = 300 });
+            Assert.Equal(new object[] { 3.0, 4.0, 300.0 }, new[] { "VELOCITY WORLD X", "VELOCITY WORLD Z", "GROUND VELOCITY" }.Select(n => SimConnectSimulator.Get(n, id)));
 
             sc.RemoveTrafficAircraft(id);
             Assert.Contains(id, SimConnectSimulator.RemovedObjects);

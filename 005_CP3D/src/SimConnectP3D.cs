@@ -138,6 +138,10 @@ namespace CP3D
         // The INITPOSITION definition is reused by MoveTrafficAircraft to reposition traffic
         // objects.
         simconnect.AddToDataDefinition(DEFINITIONS.PlaneInit, "Initial Position", "", SIMCONNECT_DATATYPE.INITPOSITION, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITIONS.TrafficVelocityData, "VELOCITY WORLD X", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITIONS.TrafficVelocityData, "VELOCITY WORLD Z", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITIONS.TrafficVelocityData, "GROUND VELOCITY", "knots", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.RegisterDataDefineStruct<TrafficVelocityData>(DEFINITIONS.TrafficVelocityData);
         // These seven fields must stay in the same order as PositionData, which MovePlane writes
         // in one block.
         simconnect.AddToDataDefinition(DEFINITIONS.PositionData, "Plane Latitude", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
@@ -841,6 +845,11 @@ namespace CP3D
 
     public void UpdateTrafficAircraftVelocity(uint objectId, TrafficVelocityData vel)
     {
+      try
+      {
+        simconnect.SetDataOnSimObject(DEFINITIONS.TrafficVelocityData, objectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, vel);
+      }
+      catch (Exception) { }
     }
     public void RemoveTrafficAircraft(uint objectId)
     {
