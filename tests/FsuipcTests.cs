@@ -59,7 +59,7 @@ namespace SimLayer.Tests
         void Open(SimType type = SimType.FSX)
         {
             fs = new FSP3D(type);
-            fs.SetSimFolder(dir.Path);
+            fs.SetSimFolder(dir.Path + "/sim");
             events.Listen(fs);
             Assert.Equal("OK", fs.Connect());
         }
@@ -154,6 +154,18 @@ namespace SimLayer.Tests
             Until(() => fs.Current.isFullLoaded && fs.Current.PlaneIcao == "C172");
             Assert.Equal("Cessna Skyhawk", fs.Current.Sim.PlaneName);
             Assert.Equal("CESSNA", fs.Current.AircraftName2);
+        }
+
+        [Fact]
+        public void AircraftEditorComesFromTheConfigBesideTheAirFile()
+        {
+            dir.Write("sim\\SimObjects\\Airplanes/c172/C172.air", "");
+            dir.Write("sim\\SimObjects\\Airplanes/c172/aircraft.cfg", "[GENERAL]\nui_createdby = \"Textron\"\n");
+            Poke(0x3C00, "C172", 256);
+            Open();
+
+            Until(() => fs.Current.PlaneEditor == "Textron");
+            Assert.Equal("Textron", fs.GetPlaneEditor());
         }
 
         [Fact]

@@ -59,8 +59,10 @@ namespace CFSUIPC
             {
                 if (_curData.simType != SimType.XPlane)
                 {
-                    // The file search result is discarded.
-                    Directory.GetFiles(_SimFolder + "\\SimObjects\\Airplanes", _fsuipc.AircraftAIRFile + ".air", SearchOption.AllDirectories);
+                    // The aircraft.cfg beside the found .air file gives the editor.
+                    string[] airFiles = Directory.GetFiles(_SimFolder + "\\SimObjects\\Airplanes", _fsuipc.AircraftAIRFile + ".air", SearchOption.AllDirectories);
+                    if (airFiles.Length > 0)
+                        _curData.PlaneAirData = Path.Combine(Path.GetDirectoryName(airFiles[0]), "aircraft.cfg");
                 }
                 else
                 {
