@@ -169,6 +169,19 @@ namespace SimLayer.Tests
         }
 
         [Fact]
+        public void StopHaltsThePollAndStartResumesIt()
+        {
+            Open();
+            Until(() => events.Count(FSEventType.PlaneChanged) == 1);
+            fs.Stop();
+            Poke(0x3D00, "Beech Baron", 256);
+            Wait.For(() => { }, 1500);
+            Assert.Equal(1, events.Count(FSEventType.PlaneChanged));
+            fs.Start();
+            Until(() => events.Count(FSEventType.PlaneChanged) == 2);
+        }
+
+        [Fact]
         public void ConnectionLossIsRaisedOnce()
         {
             Open();

@@ -443,12 +443,12 @@ namespace CFSUIPC
 
         public void Start()
         {
-
+            _timer?.Start();
         }
 
         public void Stop()
         {
-
+            _timer?.Stop();
         }
 
         public void LoadFlight(string file)
