@@ -235,6 +235,10 @@ namespace SimLayer.Tests
             Assert.Equal(1024, Peek<short>(0xC1A));
             Assert.True(fs.SetSimulationRateNormal());
             Assert.Equal(256, Peek<short>(0xC1A));
+            Poke<short>(0xC1A, 128);
+            Until(() => fs.Current.Sim.SimulationRate == 0);
+            Assert.True(fs.SetSimulationRate(false));
+            Assert.Equal(256, Peek<short>(0xC1A));
 
             fs.WriteMessage(new string('m', 200), MessageTypeEnum.Info, 6);
             Assert.Equal(new string('m', 128), Peek<string>(0x3380, 128));

@@ -543,7 +543,7 @@ namespace CFSUIPC
             try
             {
                 short rate = _fsuipc.SimulationRate;
-                rate = isMinus ? (short)Math.Max(1, rate / 2) : (short)(rate * 2);
+                rate = (short)Math.Max(1, isMinus ? rate / 2 : rate * 2);
                 _fsuipc.WriteSimulationRate(rate);
                 result = true;
             }
