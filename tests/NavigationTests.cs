@@ -24,6 +24,13 @@ namespace SimLayer.Tests
             Assert.Equal(1.0, east.Longitude, 2);
             var north = CNav.coordinateAt(0, 0, 60, 0);
             Assert.Equal(1.0, north.Latitude, 2);
+
+            Geocode none = null;
+            Assert.True(none == null);
+            Assert.False(origin == null);
+            Assert.True(origin != null);
+            Assert.False(origin.Equals(null));
+            Assert.True(origin.Equals(new Geocode(0, 0)));
         }
 
         [Fact]
@@ -32,6 +39,8 @@ namespace SimLayer.Tests
             GeoCoordinate up = Geocode.Offset(new Geocode(10, 20), 0, 100);
             Assert.Equal(10.8983, up.Latitude, 3);
             Assert.Equal(20.0, up.Longitude, 6);
+            Assert.Equal(20.912, Geocode.Offset(new Geocode(10, 20), 90, 100).Longitude, 3);
+            Assert.Equal(-179.602, Geocode.Offset(new Geocode(0, 179.5), 90, 100).Longitude, 3);
 
             GeoBox box = Geocode.GetGeoBox(new Geocode(10, 20), 100);
             Assert.Equal(9.1017, box.Min.Latitude, 3);
@@ -46,7 +55,7 @@ namespace SimLayer.Tests
             Assert.Equal(120, CNav.IAS2TAS(100, 10000), 6);
             Assert.Equal(100, CNav.TAS2IAS(120, 10000), 6);
             Assert.Equal(-4.812, CNav.NormTemp(15, 10000), 6);
-            Assert.Equal(3600, CNav.TimeToGo(115.0779, 100), 0);
+            Assert.Equal(3600, CNav.TimeToGo(100, 100), 6);
             Assert.Equal(100, CNav.VVI(120, 0.5), 6);
             Assert.Equal(661.85, CNav.Mach2TAS(1, 15), 2);
             Assert.Equal(551.54, CNav.Mach2IAS(1, 15, 10000), 2);
@@ -60,8 +69,8 @@ namespace SimLayer.Tests
             Assert.Equal(0, course, 6);
 
             double gs = CNav.TAS2GS(100, 0, 90, 20, out course);
-            Assert.Equal(101.98, gs, 2);
-            Assert.Equal(-11.31, course, 2);
+            Assert.Equal(97.98, gs, 2);
+            Assert.Equal(0, course, 6);
         }
 
         [Fact]

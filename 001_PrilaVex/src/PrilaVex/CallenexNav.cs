@@ -51,9 +51,7 @@ namespace PrilaVex
 		
 		static public double TimeToGo(double TAS,double dist)
 		{
-			// 1.150779 is the statute-mile to nautical-mile ratio, so this treats TAS as mph. For
-			// example, 100 NM at 115.08 TAS gives about 3600 s.
-			dist=dist*1.150779;
+			// dist in NM and TAS in knots: 100 NM at 100 kt gives 3600 s.
 			return dist/((double)TAS/3600.0);	//returns secondes
 		}
 		static public double Mach2TAS(double mach,double tempc)
@@ -102,9 +100,9 @@ namespace PrilaVex
 		    double headingr = heading * degToRad;
 		    double theta;
 		
-		    // Wind-correction term. The Asin below needs |so| ≤ 1, otherwise the heading is left
-		    // uncorrected.
-		    double so = windspeed * tas * Math.Sin(winddir2 - heading2);
+		    // Wind-correction term (windspeed/tas ratio). The Asin below needs |so| ≤ 1, otherwise
+		    // the heading is left uncorrected.
+		    double so = windspeed / tas * Math.Sin(winddir2 - heading2);
 		    if (!(Math.Abs(so) > 1))
 		    {
 		        heading2 = headingr + Math.Asin(so);
@@ -169,7 +167,7 @@ namespace PrilaVex
 
 			// The sign is negative, so positive longitude here points west.
 			dlon					= -1.0 *(d*(Math.PI/(180*60)))*Math.Sin(tc*degToRad) / dphi;
-			lon						= (lon1 + dlon + Math.PI) % (2 * Math.PI) - Math.PI;
+			lon						= (lon1 + dlon + 3 * Math.PI) % (2 * Math.PI) - Math.PI;
 			lat						= radToDeg * lat;
 			lon						= radToDeg * lon;
 		}
@@ -342,7 +340,7 @@ namespace PrilaVex
 		
 		    double d = Math.Atan2(Math.Sin(angRadian) * Math.Sin(distRadians) * Math.Cos(lat1), Math.Cos(distRadians) - Math.Sin(lat1) * Math.Sin(lat2));
 		
-		    lon2 = (lon1 + d + Math.PI) % (2 * Math.PI) - Math.PI;
+		    lon2 = (lon1 + d + 3 * Math.PI) % (2 * Math.PI) - Math.PI;
 		
 		    return new Geocode(lat2*radToDeg , lon2*radToDeg);
 		}

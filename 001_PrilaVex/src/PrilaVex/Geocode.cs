@@ -42,22 +42,25 @@ namespace PrilaVex
         }
 
         /// <summary>
-        /// A null operand throws instead of comparing, and Equals casts without a type check.
+        /// A null operand equals only another null; Equals answers false for anything that is not
+        /// a Geocode.
         /// </summary>
         public static bool operator ==(Geocode left, Geocode right)
         {
+            if (left is null || right is null) return ReferenceEquals(left, right);
             return left.myLongitude == right.myLongitude &&
                    left.myLatitude == right.myLatitude;
         }
 
         public static bool operator !=(Geocode left, Geocode right)
         {
+            if (left is null || right is null) return !ReferenceEquals(left, right);
             return left.myLongitude != right.myLongitude ||
                    left.myLatitude != right.myLatitude;
         }
         public override bool Equals(object obj)
         {
-            Geocode obj1 = (Geocode)obj;
+            Geocode obj1 = obj as Geocode;
             return this == obj1;
         }
         public override int GetHashCode()
@@ -128,7 +131,7 @@ namespace PrilaVex
             double d = Math.Atan2(Math.Sin(angRadian) * Math.Sin(distRadians) * Math.Cos(latR), Math.Cos(distRadians) - Math.Sin(latR) * Math.Sin(lat2));
 
             // Wraps longitude back into [−π, π).
-            lon2 = (lonR + d + Math.PI) % (2 * Math.PI) - Math.PI;
+            lon2 = (lonR + d + 3 * Math.PI) % (2 * Math.PI) - Math.PI;
 
             return new Geocode(lat2 * CNav.radToDeg, lon2 * CNav.radToDeg);
         }
@@ -181,9 +184,9 @@ namespace PrilaVex
             var lat2 = Math.Asin(Math.Sin(lat) * Math.Cos(d / earth_r) + Math.Cos(lat) * Math.Sin(d / earth_r) * Math.Cos(h));
             var lon2 = Math.Atan2(Math.Sin(h) * Math.Sin(d / earth_r) * Math.Cos(lat), Math.Cos(d / earth_r) - Math.Sin(lat) * Math.Sin(lat2));
 
-            var dLon = lon - lon2;
+            var dLon = lon + lon2;
             if (Math.Abs(dLon) > Math.PI)
-                dLon = Math.Abs(dLon) - Math.PI;
+                dLon -= Math.Sign(dLon) * 2 * Math.PI;
             if (angle == 0 || angle == 180)
                 dLon = lon;
             if (angle == 90 || angle == 270)
