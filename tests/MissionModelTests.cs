@@ -47,7 +47,9 @@ namespace SimLayer.Tests
             try
             {
                 var mission = new LMission { Id = 5, Title = "Alps" };
-                mission.Save(Sample());
+                Assert.True(mission.Save(Sample()));
+                string missions = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "\\SmartCIP\\ApplicationData\\Missions\\";
+                Assert.True(Directory.Exists(missions + "Mission_5"));
                 string file = Directory.GetFiles(dir.Path, "*", SearchOption.AllDirectories).Single(f => f.EndsWith("Mission_5\\mission_5.json"));
 
                 LMission loaded = LMission.LoadFromFile(file);
@@ -55,6 +57,9 @@ namespace SimLayer.Tests
                 Assert.Equal("Alps", loaded.Title);
                 Assert.Equal("WP1", loaded.data.Waypoints[0].Label);
                 Assert.Null(LMission.LoadFromFile(file + ".missing"));
+
+                Directory.CreateDirectory(missions + "Mission_6\\mission_6.json");
+                Assert.False(new LMission { Id = 6 }.Save(Sample()));
             }
             finally
             {

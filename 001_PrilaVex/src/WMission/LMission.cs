@@ -63,12 +63,11 @@ namespace WMission
 			 }
 	    }
 		/// <summary>
-		/// Writes two files into Documents\SmartCIP\ApplicationData\Missions\Mission_{Id}: the
-		/// mission itself and its MissionData. The folder is not created here, so a missing folder
-		/// makes the write fail. Any exception is swallowed, so a failed save is silent, and a null
-		/// argument writes nothing.
+		/// Writes two files into Documents\SmartCIP\ApplicationData\Missions\Mission_{Id}, creating
+		/// that folder if needed: the mission itself and its MissionData. Returns true once both are
+		/// written; a failed save or a null argument (which writes nothing) returns false.
 		/// </summary>
-		public void Save(MissionData mdata)
+		public bool Save(MissionData mdata)
 		{
 			try
 			{
@@ -76,17 +75,19 @@ namespace WMission
 				{
 					this.data = mdata;
 					string folder = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "\\SmartCIP\\ApplicationData\\Missions\\" + "Mission_"+Id;
+					System.IO.Directory.CreateDirectory(folder);
 					// The mission JSON also carries data and Mdata, so mission data ends up in
 					// both files.
 					System.IO.File.WriteAllText(folder + "\\mission_" + Id + ".json",JsonConvert.SerializeObject(this));
 					System.IO.File.WriteAllText(folder +"\\MissionData_"+Id+".json", JsonConvert.SerializeObject(this.data));
+					return true;
 				}
 			}
 			catch(Exception)
             {
 
             }
-
+			return false;
 
 		}
 		/// <summary>
