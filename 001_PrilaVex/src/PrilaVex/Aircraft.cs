@@ -43,7 +43,7 @@ namespace PrilaVex
                 {
                     if (!line.TrimStart().StartsWith(";"))
                     {
-                        if (line.TrimStart().StartsWith("[") && line.TrimEnd().StartsWith("["))
+                        if (line.Trim().StartsWith("["))
                         {
                             section = line.Trim().Replace("[", "").Replace("]", "");
                         }
