@@ -253,6 +253,9 @@ namespace SimLayer.Tests
 
             sc.Disconnect();
             Assert.False(sc.SetData(DEFINITION.PushbackWait, 0));
+            Assert.Equal("OK", sc.Connect());
+            sc.WriteSimVar("LIGHT CABIN", "bool", 1);
+            Assert.Equal(1.0, SimConnectSimulator.Get("LIGHT CABIN"));
         }
 
         void PollStations()
@@ -278,6 +281,10 @@ namespace SimLayer.Tests
 
             Assert.Equal("KO:Poids maxi.atteint", sc.SetPayload("frontbaggage", 3800));
             Assert.Equal(250, SimConnectSimulator.Get("PAYLOAD STATION WEIGHT:3"));
+
+            Assert.Equal("OK", sc.SetPayload2("frontbaggage", 3000));
+            Assert.Equal("KO:Poids maxi.atteint", sc.SetPayload2("frontbaggage", 6000));
+            Assert.Equal(new[] { 100.0, 200.0, 3000.0 }, sc.Current.PayloadWeights);
         }
 
         [Fact]
@@ -287,6 +294,26 @@ namespace SimLayer.Tests
             Assert.Equal("OK", sc.SetPayload("passengerrow1", 440));
             Assert.Equal("OK", sc.SetPayload("frontbaggage", 1500));
             Assert.Equal(new object[] { 100, 440, 1500 }, SimStationWeights);
+        }
+
+        [Fact]
+        public void AircraftSwitchReadsTheNewConfigAndRebuildsTheStations()
+        {
+            PollStations();
+            Directory.CreateDirectory(Community + "/pkg/SimObjects/Airplanes/asobo_tbm");
+            dir.Write("community/pkg/SimObjects/Airplanes/asobo_tbm\\aircraft.CFG", "[GENERAL]\nui_createdby = \"Daher\"\n");
+            dir.Write("community/pkg/simobjects/airplanes/asobo_tbm\\flight_model.cfg", FlightModel + "station_load.3 = \"40, 0, 0, 0, Rear Baggage, 4\"\n");
+            SimConnectSimulator.AircraftLoaded = "SimObjects\\Airplanes\\asobo_tbm\\aircraft.CFG";
+            SimConnectSimulator.Set("PAYLOAD STATION COUNT", 4);
+            SimConnectSimulator.Set("PAYLOAD STATION WEIGHT:4", 40.0);
+            SimConnectSimulator.Set("TITLE", "TBM 930");
+
+            Pump(() => sc.Current.PayloadWeights.Length == 4 && sc.Current.PayloadWeights[3] == 40);
+
+            Assert.Equal("Daher", sc.Current.PlaneEditor);
+            Assert.Equal(new[] { "pilot", "passengerrow1", "frontbaggage", "rearbaggage" }, sc.Current.Payloads.Select(p => p.Name));
+            Assert.Equal("OK", sc.SetPayload("rearbaggage", 90));
+            Assert.Equal(90, SimConnectSimulator.Get("PAYLOAD STATION WEIGHT:4"));
         }
 
         [Fact]
@@ -314,9 +341,11 @@ namespace SimLayer.Tests
             var route = Enumerable.Range(0, 3).Select(i => new SpawnObjectWaypoint { Latitude = 45 + i, Longitude = 5, Altitude = 1000, KtsSpeed = 20.6 }).ToList();
             Assert.True(sc.SetSOWaypoints(sc.AiID, route));
             var sent = ((object[])SimConnectSimulator.Get("AI WAYPOINT LIST", sc.AiID)).Cast<SIMCONNECT_DATA_WAYPOINT>().ToList();
-            Assert.Equal(new uint[] { 0x100004, 0x500004, 0x100004 }, sent.Select(w => w.Flags));
+            Assert.Equal(new uint[] { 0x100004, 0x100004, 0x500004 }, sent.Select(w => w.Flags));
             Assert.Equal(new[] { 45.0, 46.0, 47.0 }, sent.Select(w => w.Latitude));
             Assert.Equal(20, sent[0].ktsSpeed);
+            Assert.True(sc.SetSOWaypoints(sc.AiID, route.Take(2).ToList()));
+            Assert.Equal(new[] { 45.0, 46.0 }, ((object[])SimConnectSimulator.Get("AI WAYPOINT LIST", sc.AiID)).Cast<SIMCONNECT_DATA_WAYPOINT>().Select(w => w.Latitude));
 
             Assert.True(sc.DespawnLastObject());
             Assert.Equal(new[] { sc.AiID }, SimConnectSimulator.RemovedObjects);

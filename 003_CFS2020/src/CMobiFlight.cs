@@ -140,6 +140,9 @@ namespace CFS2020
 			// The bridge list is cleared before the local maps, so the next subscription starts
 			// again at slot 0, matching the bridge.
 			SendClientCommand ( "MF.SimVars.Clear" );
+			// The slots' definitions are cleared too, so a reused slot gets one datum again.
+			for (int idx = 0; idx < _nextLvarIndex; idx++)
+				_sc.ClearClientDataDefinition ( (DEFINITION) (DEF_LVAR_BASE + idx) );
 			_lvarIndex.Clear ();
 			_lvarCallbacks.Clear ();
 			_nextLvarIndex = 0;

@@ -70,6 +70,9 @@ namespace CFS2020
                     return "KO:sim";
 
                 _curData = new SimData(SimType.FS2020);
+                // Definitions live on one connection, so a new one registers the written variables
+                // again.
+                _writeDefIds.Clear();
                 initDataRequest();
 
                 // The one-second timer is only created here. Start has to be called before any
@@ -220,9 +223,9 @@ namespace CFS2020
                 simconnect.AddToDataDefinition(DEFINITION.VelocityY, "Velocity Body Y", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
                 simconnect.AddToDataDefinition(DEFINITION.VelocityZ, "Velocity Body Z", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
 
-                simconnect.AddToDataDefinition(DEFINITION.RotationX, "Rotation Velocity Body X", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITION.RotationY, "Rotation Velocity Body Y", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-                simconnect.AddToDataDefinition(DEFINITION.RotationZ, "Rotation Velocity Body Z", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITION.RotationX, "Rotation Velocity Body X", "degrees per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITION.RotationY, "Rotation Velocity Body Y", "degrees per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                simconnect.AddToDataDefinition(DEFINITION.RotationZ, "Rotation Velocity Body Z", "degrees per second", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
 
                 // There are 20 indexed exit variables, and each is read as a FLOAT64 field of
                 // ExitDataStruct.
@@ -433,6 +436,7 @@ namespace CFS2020
             {
             }
 
+            _curData.PlaneEditor = GetPlaneEditor();
             _curData.isFullLoaded = true;
             return;
         }
@@ -500,15 +504,15 @@ namespace CFS2020
             {
                 // start
                 case SYSTEMEVENTS.AIRLOADED:
-                    RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.AircraftLoaded, ""));
+                    RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.AircraftLoaded, ""));
                     break;
 
                 case SYSTEMEVENTS.PAUSED:
-                    RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Paused, "standard"));
+                    RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.Paused, "standard"));
                     break;
 
                 case SYSTEMEVENTS.UNPAUSED:
-                    RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Unpaused, ""));
+                    RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.Unpaused, ""));
                     break;
 
                 case SYSTEMEVENTS.PAUSE_EX1:
@@ -518,12 +522,12 @@ namespace CFS2020
                     // is reported as a standard pause.
                     if (dwFlags == 0x00)
                     {
-                        RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Unpaused, ""));
+                        RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.Unpaused, ""));
                     }
                     else if ((dwFlags & 0x00000004) != 0)
-                        RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.PausedActive, "active"));  // UI
+                        RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.PausedActive, "active"));  // UI
                     else if ((dwFlags & 0xFFFFFFF7) > 0)
-                        RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Paused, "standard"));  // Pause for everyone
+                        RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.Paused, "standard"));  // Pause for everyone
                     break;
 
                 case SYSTEMEVENTS.SIMSTART:
@@ -642,6 +646,9 @@ namespace CFS2020
                     // detect aircraft switch
                     if (_curData.Sim.PlaneName != simVars.PlaneName)
                     {
+                        // The new aircraft's config is known once the system state answers:
+                        // AircraftLoaded then reads its editor and sets isFullLoaded again.
+                        _curData.isFullLoaded = false;
                         simconnect.RequestSystemState(DATA_REQUESTS.ACPath, "AircraftLoaded");
                         _curData.AircraftName2 = _curData.Sim.PlaneName;
                         // Setting isFirstData again makes the next tick that reports stations
@@ -649,12 +656,11 @@ namespace CFS2020
                         isFirstData = true;
 
                         // Signal new Aircraft
-                        RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.PlaneChanged, _curData.Sim.PlaneName));
-                        _curData.PlaneEditor = GetPlaneEditor();  // perform once
+                        RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.PlaneChanged, _curData.Sim.PlaneName));
                     }
 
-                    /// Refresh Payload values
-                    if (isFirstData && _curData.Sim.PayloadStationCount != 0)
+                    /// Refresh Payload values, from the loaded aircraft's config
+                    if (isFirstData && _curData.isFullLoaded && _curData.Sim.PayloadStationCount != 0)
                     {
                         InitPayload2((int)_curData.Sim.PayloadStationCount);
                         isFirstData = false;
@@ -667,7 +673,7 @@ namespace CFS2020
                             // The connection is closed before subscribers are told, and the break
                             // skips the slew and rate checks for this tick.
                             Disconnect();
-                            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Crashed, _curData.Sim.CrashFlag));
+                            RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.Crashed, _curData.Sim.CrashFlag));
                             break;
                         }
                     }
@@ -679,7 +685,7 @@ namespace CFS2020
                             // Slew works like a crash: turning slew on closes the connection and
                             // stops further checks. Turning it off raises nothing.
                             Disconnect();
-                            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Slew, _curData.Sim.isSlewActive));
+                            RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.Slew, _curData.Sim.isSlewActive));
                             break;
                         }
                     }
@@ -688,7 +694,7 @@ namespace CFS2020
                     {
                         // The event carries the new rate and is raised for every change, in either
                         // direction.
-                        RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.SimulationRate, _curData.Sim.SimulationRate));
+                        RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.SimulationRate, _curData.Sim.SimulationRate));
                         break;
                     }
 
@@ -735,10 +741,12 @@ namespace CFS2020
 
         private void InitPayload2(int ns)
         {
-            // read weights
+            // read weights; a new aircraft replaces the stations and definitions of the last one
             ns = Math.Min(ns, 20);
+            _curData.Payloads = new List<Cpayload>();
             for (int i = 0; i < ns; i++)
             {
+                simconnect.ClearDataDefinition((DEFINITIONS)(300 + i));
                 simconnect.AddToDataDefinition((DEFINITIONS)(300 + i),
                                                "PAYLOAD STATION WEIGHT:" + (i + 1).ToString(),
                                                    "pounds",
@@ -834,6 +842,7 @@ namespace CFS2020
         // setpayload
         private void SetupSetPayloadStruct(int ns)
         {
+            simconnect.ClearDataDefinition(DEFINITIONS.SetPayload);
             for (int i = 0; i < ns; i++)
             {
                 int s = i + 1;
@@ -969,18 +978,16 @@ namespace CFS2020
                     else
                     {
                         sweight += weight;
-                        // PayloadWeights is updated before the limit check, so a refused request
-                        // still leaves the new value in memory.
-                        Current.PayloadWeights[i] = weight;
                     }
                 }
 
-                // This check leaves fuel out. It compares the requested weight against max gross
-                // weight minus the whole new payload sum, and that sum already includes the new
-                // weight.
+                // This check leaves fuel out: the new payload sum, which already includes the new
+                // weight, must not pass max gross weight. A refused request changes nothing.
                 double reste = Current.Sim.MaxGrossWeight - sweight;
-                if (weight > reste)
+                if (reste < 0)
                     return "KO:Poids maxi.atteint";
+                for (int i = 0; i < Current.PayloadWeights.Length && i < 20; i++)
+                    if (Current.PayloadNames[i] == stationname) Current.PayloadWeights[i] = weight;
 
                 simconnect.SetDataOnSimObject(DEFINITIONS.Payloads, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_DATA_SET_FLAG.DEFAULT, Current.PayloadWeights);
                 ret = "OK";
@@ -1245,6 +1252,7 @@ namespace CFS2020
             }
             catch (Exception)
             {
+                return false;
             }
             return true;
         }
@@ -1281,7 +1289,9 @@ namespace CFS2020
             {
                 if (wpts != null)
                 {
-                    // the second waypoint gets 0x500004 flags, all others 0x100004
+                    // the last waypoint gets 0x500004 flags (wrap to first), all others 0x100004;
+                    // the list replaces the one a previous call defined
+                    simconnect.ClearDataDefinition(DEFINITIONS.SpawnWaypoints);
                     simconnect.AddToDataDefinition(DEFINITIONS.SpawnWaypoints, "AI WAYPOINT LIST", "number", SIMCONNECT_DATATYPE.WAYPOINT, 0.0f, SimConnect.SIMCONNECT_UNUSED);
                     SIMCONNECT_DATA_WAYPOINT[] wayPoints = new SIMCONNECT_DATA_WAYPOINT[wpts.Count];
 
@@ -1289,7 +1299,7 @@ namespace CFS2020
                     // flags depend on its index.
                     for (int i = 0; i < wpts.Count; i++)
                     {
-                        if (i == 1)
+                        if (i == wpts.Count - 1)
                         {
                             wayPoints[i].Flags = 0x500004;
                         }

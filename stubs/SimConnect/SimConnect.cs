@@ -322,6 +322,11 @@ namespace Microsoft.FlightSimulator.SimConnect
             }
         }
 
+        public void ClearDataDefinition(Enum DefineID)
+        {
+            lock (SimConnectSimulator.Gate) definitions.Remove(Id(DefineID));
+        }
+
         public void RegisterDataDefineStruct<T>(Enum dwID)
         {
             lock (SimConnectSimulator.Gate) structs[Id(dwID)] = typeof(T);
@@ -548,6 +553,11 @@ namespace Microsoft.FlightSimulator.SimConnect
         public void AddToClientDataDefinition(Enum DefineID, uint dwOffset, uint dwSizeOrType, float fEpsilon, uint DatumID)
         {
             lock (SimConnectSimulator.Gate) clientOffsets[Id(DefineID)] = dwOffset;
+        }
+
+        public void ClearClientDataDefinition(Enum DefineID)
+        {
+            lock (SimConnectSimulator.Gate) clientOffsets.Remove(Id(DefineID));
         }
 
         public void RegisterStruct<RECV, T>(Enum dwID) where RECV : SIMCONNECT_RECV
