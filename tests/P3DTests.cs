@@ -201,15 +201,44 @@ namespace SimLayer.Tests
             Open();
             sc.WriteSimVar("LIGHT LOGO", "bool", 1);
             sc.WriteSimVar("Light Logo", "bool", 0);
+            sc.WriteSimVar("LIGHT NAV", "bool", 1);
+            sc.WriteSimVar("LIGHT BEACON", "bool", 1);
             sc.PSetData(DEFINITION.RotationY, 2.5);
             Assert.True(sc.SetData(DEFINITION.VelocityZ, 7));
             Assert.True(sc.MovePlane(new GeoCoordinate(47, 8) { Altitude = 400, Course = 180, Speed = 90 }));
 
             Assert.Equal(0.0, SimConnectSimulator.Get("LIGHT LOGO"));
+            Assert.Equal(1.0, SimConnectSimulator.Get("LIGHT BEACON"));
             Assert.Equal(2.5, SimConnectSimulator.Get("ROTATION VELOCITY BODY Y"));
             Assert.Equal(7.0, SimConnectSimulator.Get("VELOCITY BODY Z"));
             Assert.Equal(new object[] { 47.0, 8.0, 400.0, 180.0, 90.0 },
                 new[] { "PLANE LATITUDE", "PLANE LONGITUDE", "PLANE ALTITUDE", "PLANE HEADING DEGREES TRUE", "GROUND VELOCITY" }.Select(n => SimConnectSimulator.Get(n)));
+
+            sc.Disconnect();
+            Assert.Equal("OK", sc.Connect());
+            sc.WriteSimVar("LIGHT LOGO", "bool", 1);
+            Assert.Equal(1.0, SimConnectSimulator.Get("LIGHT LOGO"));
+        }
+
+        [Fact]
+        public void AircraftSwitchReadsTheNewConfigAndRebuildsTheStations()
+        {
+            SimConnectSimulator.Set("MAX GROSS WEIGHT", 2000);
+            PollStations();
+            dir.Write("sim/baron\\aircraft.cfg", "[GENERAL]\nui_createdby = \"Beechcraft\"\n[WEIGHT_AND_BALANCE]\n" +
+                "station_load.0 = \"170, 0, 0, 0\"\nstation_load.1 = \"170, 0, 0, 0\"\nstation_load.2 = \"180, 0, 0, 0\"\nstation_load.3 = \"40, 0, 0, 0\"\n" +
+                "station_name.0 = \"Pilot\"\nstation_name.1 = \"Copilot\"\nstation_name.2 = \"Rear Seat\"\nstation_name.3 = \"Baggage\"\n");
+            SimConnectSimulator.AircraftLoaded = dir.Path + "/sim/baron/aircraft.cfg";
+            SimConnectSimulator.Set("PAYLOAD STATION COUNT", 4);
+            SimConnectSimulator.Set("PAYLOAD STATION WEIGHT:4", 40.0);
+            SimConnectSimulator.Set("TITLE", "Beech Baron");
+
+            Pump(() => sc.Current.PayloadWeights.Length == 4 && sc.Current.PayloadWeights[3] == 40);
+
+            Assert.Equal("Beechcraft", sc.Current.PlaneEditor);
+            Assert.Equal(new[] { "pilot", "copilot", "rearseat", "baggage" }, sc.Current.Payloads.Select(p => p.Name));
+            Assert.Equal("OK", sc.SetPayload("baggage", 90));
+            Assert.Equal(90, SimConnectSimulator.Get("PAYLOAD STATION WEIGHT:4"));
         }
 
         [Fact]
@@ -254,7 +283,9 @@ namespace SimLayer.Tests
             var route = Enumerable.Range(0, 3).Select(i => new SpawnObjectWaypoint { Latitude = 45, Longitude = 5 + i, KtsSpeed = 12 }).ToList();
             Assert.True(sc.SetSOWaypoints(sc.AiID, route));
             var sent = ((object[])SimConnectSimulator.Get("AI WAYPOINT LIST", sc.AiID)).Cast<SIMCONNECT_DATA_WAYPOINT>();
-            Assert.Equal(new uint[] { 0x4, 0x400004, 0x4 }, sent.Select(w => w.Flags));
+            Assert.Equal(new uint[] { 0x4, 0x4, 0x400004 }, sent.Select(w => w.Flags));
+            Assert.True(sc.SetSOWaypoints(sc.AiID, route.Take(2).ToList()));
+            Assert.Equal(new uint[] { 0x4, 0x400004 }, ((object[])SimConnectSimulator.Get("AI WAYPOINT LIST", sc.AiID)).Cast<SIMCONNECT_DATA_WAYPOINT>().Select(w => w.Flags));
             Assert.True(sc.DespawnLastObject());
             Assert.Equal(new[] { sc.AiID }, SimConnectSimulator.RemovedObjects);
         }

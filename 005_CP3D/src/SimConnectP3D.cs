@@ -53,6 +53,8 @@ namespace CP3D
         }
 
         _curData = new SimData(SimType.P3D);
+        // Definitions live on one connection, so a new one registers the written variables again.
+        _writeDefIds.Clear();
         initDataRequest();
 
         // The poll timer is created but not started. Start must be called after a successful
@@ -186,9 +188,9 @@ namespace CP3D
         simconnect.AddToDataDefinition(DEFINITION.VelocityY, "Velocity Body Y", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
         simconnect.AddToDataDefinition(DEFINITION.VelocityZ, "Velocity Body Z", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
 
-        simconnect.AddToDataDefinition(DEFINITION.RotationX, "Rotation Velocity Body X", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
-        simconnect.AddToDataDefinition(DEFINITION.RotationY, "Rotation Velocity Body Y", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
-        simconnect.AddToDataDefinition(DEFINITION.RotationZ, "Rotation Velocity Body Z", "feet per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITION.RotationX, "Rotation Velocity Body X", "degrees per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITION.RotationY, "Rotation Velocity Body Y", "degrees per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.AddToDataDefinition(DEFINITION.RotationZ, "Rotation Velocity Body Z", "degrees per second", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
 
 
         // Twenty exit slots fill one ExitDataStruct, so this count and the struct size must change
@@ -302,6 +304,7 @@ namespace CP3D
           // aircraft.cfg is taken to sit in the same folder as the reported aircraft file.
           // InitPayload and GetPlaneEditor read it from there.
           _curData.PlaneAirData = di.Directory.FullName + "\\aircraft.cfg";
+          _curData.PlaneEditor = GetPlaneEditor();
           _curData.isFullLoaded = true;
           break;
         case (uint)DATA_REQUESTS.SimulationRate:
@@ -322,7 +325,7 @@ namespace CP3D
       switch ((SYSTEMEVENTS)recEvent.uEventID)
       {
         case SYSTEMEVENTS.FLIGHTSAVED:
-          RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.FlightSaved, ""));
+          RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.FlightSaved, ""));
           break;
         case SYSTEMEVENTS.FLIGHTLOADED:
           flightLoaded = true;
@@ -334,11 +337,11 @@ namespace CP3D
           {
             lastPauseState = recEvent.dwData;
             if (recEvent.dwData == 1)
-              RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Paused, ""));
+              RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.Paused, ""));
             else if (recEvent.dwData == 2)
-              RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.PausePosition, ""));
+              RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.PausePosition, ""));
             else
-              RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Unpaused, ""));
+              RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.Unpaused, ""));
           }
           break;
       }
@@ -402,19 +405,20 @@ namespace CP3D
         case DATA_REQUESTS.Sim:
           _curData.Sim = (StSim)data.dwData[0];
           // A new aircraft name means a new aircraft. The path is asked for again, and isFirstData
-          // is reset so its payload stations are set up again.
+          // is reset so its payload stations are set up again once the reply has set the path,
+          // the editor and isFullLoaded.
           if (_curData.Sim.PlaneName != oldSim.PlaneName)
           {
+            _curData.isFullLoaded = false;
             simconnect.RequestSystemState(DATA_REQUESTS.ACPath, "AircraftLoaded");
             _curData.AircraftName2 = _curData.Sim.PlaneName;
             isFirstData = true;
-            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.PlaneChanged, _curData.Sim.PlaneName));
-            _curData.PlaneEditor = GetPlaneEditor();
+            RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.PlaneChanged, _curData.Sim.PlaneName));
           }
 
           // Payload definitions are built once per aircraft, and only after the sim reports a
-          // nonzero station count.
-          if (isFirstData && _curData.Sim.PayloadStationCount != 0)
+          // nonzero station count and the aircraft's path is known.
+          if (isFirstData && _curData.isFullLoaded && _curData.Sim.PayloadStationCount != 0)
           {
             InitPayload(_curData.Sim.PayloadStationCount);
             isFirstData = false;
@@ -425,7 +429,7 @@ namespace CP3D
           if (_curData.Sim.CrashFlag != oldSim.CrashFlag && _curData.Sim.CrashFlag != 0)
           {
             Disconnect();
-            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Crashed, _curData.Sim.CrashFlag));
+            RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.Crashed, _curData.Sim.CrashFlag));
             return;
           }
 
@@ -433,7 +437,7 @@ namespace CP3D
           if ((_curData.Sim.isSlewActive != oldSim.isSlewActive) && _curData.Sim.isSlewActive)
           {
             Disconnect();
-            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Slew, _curData.Sim.isSlewActive));
+            RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.Slew, _curData.Sim.isSlewActive));
             return;
           }
 
@@ -442,7 +446,7 @@ namespace CP3D
           _curData.Sim.SimulationRate = _curData.SimulationRate;
           if (_curData.Sim.SimulationRate != oldSim.SimulationRate)
           {
-            RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.SimulationRate, _curData.Sim.SimulationRate));
+            RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.SimulationRate, _curData.Sim.SimulationRate));
           }
           break;
         case DATA_REQUESTS.Plane:
@@ -516,8 +520,11 @@ namespace CP3D
       // At most 20 stations are handled. Definitions 300 to 319 and every array below use this
       // limit.
       ns = Math.Min(ns, 20);
+      // A new aircraft replaces the stations and definitions of the last one.
+      _curData.Payloads = new List<Cpayload>();
       for (int istation = 0; istation < ns; istation++)
       {
+        simconnect.ClearDataDefinition((DEFINITIONS)(300 + istation));
         simconnect.AddToDataDefinition((DEFINITIONS)(300 + istation), "PAYLOAD STATION WEIGHT:" + (istation + 1).ToString(), "pounds", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
         simconnect.RegisterDataDefineStruct<Double>((DEFINITIONS)(300 + istation));
         _curData.Payloads.Add(new Cpayload() { Number = istation });
@@ -576,6 +583,7 @@ namespace CP3D
     }
     void SetupSetPayloadStruct(int ns)
     {
+      simconnect.ClearDataDefinition(DEFINITIONS.SetPayload);
       for (int istation = 0; istation < ns; istation++)
       {
         int istationindex = istation + 1;
@@ -881,6 +889,7 @@ namespace CP3D
       }
       catch (Exception)
       {
+        return false;
       }
       return true;
     }
@@ -914,12 +923,14 @@ namespace CP3D
         if (wpts != null)
         {
           // The list is copied into an object array so it is sent as a variable-length waypoint
-          // list.
+          // list, which replaces the one a previous call defined. The last waypoint wraps to the
+          // first.
+          simconnect.ClearDataDefinition(DEFINITIONS.SpawnWaypoints);
           simconnect.AddToDataDefinition(DEFINITIONS.SpawnWaypoints, "AI WAYPOINT LIST", "number", SIMCONNECT_DATATYPE.WAYPOINT, 0, SimConnect.SIMCONNECT_UNUSED);
           SIMCONNECT_DATA_WAYPOINT[] taw = new SIMCONNECT_DATA_WAYPOINT[wpts.Count];
           for (int i = 0; i < wpts.Count; i++)
           {
-            if (i == 1)
+            if (i == wpts.Count - 1)
               taw[i].Flags = (uint)(SIMCONNECT_WAYPOINT_FLAGS.WRAP_TO_FIRST | SIMCONNECT_WAYPOINT_FLAGS.SPEED_REQUESTED);
             else
               taw[i].Flags = (uint)(SIMCONNECT_WAYPOINT_FLAGS.SPEED_REQUESTED);
@@ -1033,9 +1044,10 @@ namespace CP3D
     // Runtime cache: SimVar name → (DEFINITION enum value, data struct registered). One def per unique name.
     private readonly Dictionary<string, int> _writeDefIds = new(StringComparer.OrdinalIgnoreCase);
     /// <summary>
-    /// Dynamic definition ids start at 1000 so they do not clash with the fixed DEFINITION values.
+    /// Dynamic definition ids start at 1100, above the fixed DEFINITION values and the DEFINITIONS
+    /// traffic ids (1000 to 1002), which share SimConnect's id space.
     /// </summary>
-    private int _nextWriteDefId = 1000; // above static DEFINITION range
+    private int _nextWriteDefId = 1100; // above static DEFINITION range
 
     public void WriteSimVar(string simVarName, string unit, double value)
     {
