@@ -83,6 +83,7 @@ namespace SimLayer.Tests
             Poke(0xB7C, 8388608 / 2); Poke(0xB94, 8388608);
             Poke(0x918, 10.0); Poke(0x9B0, 20.0); Poke(0xA48, 30.0); Poke(0xAE0, 40.0);
             Poke<short>(0x354, 0x1200);
+            Poke<short>(0xEC6, 16212);
             Poke<byte>(0x23B, 14); Poke<byte>(0x23C, 30); Poke<byte>(0x23A, 15); Poke<short>(0x23E, 65); Poke<short>(0x240, 2024);
             Poke(0x13FC, 2);
             Station(0, 170, "Pilot");
@@ -101,6 +102,7 @@ namespace SimLayer.Tests
             Assert.Equal(2550, d.Sim.MaxGrossWeight);
             Assert.Equal(30, d.Plane.FuelTotalQuantity);
             Assert.Equal(40, d.FuelCapacity());
+            Assert.Equal(new[] { 1013.25, 29.92 }, new[] { d.Plane.SeaLevelPressure, Math.Round(d.Plane.AmbientPressure, 2) });
             Assert.Equal(new[] { 10.0, 20.0, 30.0, 40.0 }, new[] { d.Plane.RecipEngFuelFlow1, d.Plane.RecipEngFuelFlow2, d.Plane.RecipEngFuelFlow3, d.Plane.RecipEngFuelFlow4 });
             Assert.Equal(new DateTime(2024, 3, 5, 14, 30, 15), d.FSZuluTime);
             Assert.Equal(new[] { "pilot:crew", "rear pax:pax" }, d.Payloads.Select(p => $"{p.Name}:{p.Class}"));

@@ -180,9 +180,7 @@ namespace CFSUIPC
             {
                 if (!_fsuipc.IsConnected)
                 {
-                    // Invoked without a null check: if nothing subscribed, this throws inside the
-                    // timer callback.
-                    RaiseFSEvent(this, new FSEventArgs(FSEventType.SimStopped));
+                    RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.SimStopped));
                 }
                 _lastConnectionStatus = _fsuipc.IsConnected;
 
@@ -201,7 +199,7 @@ namespace CFSUIPC
                 if (_isCrashed == false)
                 {
                     _isCrashed = true;
-                    RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Crashed));
+                    RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.Crashed));
                     return;
                 }
             }
@@ -212,7 +210,7 @@ namespace CFSUIPC
             // Unlike crash, slew raises an event on every tick while it stays active.
             if (_fsuipc.Slew)
             {
-                RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Slew));
+                RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.Slew));
             }
             // Payload stations are read once when the list is empty; later reloads happen only on
             // an aircraft change below.
@@ -252,13 +250,12 @@ namespace CFSUIPC
 
             _curData.Plane.FlapPercent = _fsuipc.FlapsLevel;
             _curData.Plane.FuelTotalQuantity = _fsuipc.FuelTotalGallons;
-            _curData.Plane.GearPercent = _fsuipc.GearPercent;
-            // The sub-1 clamp writes back to _fsuipc after GearPercent was already copied, so it
-            // only affects the next tick's value.
+            // A gear short of fully down (below 1) is reported as 0.
             if (_fsuipc.GearPercent < 1)
             {
                 _fsuipc.GearPercent = 0;
             }
+            _curData.Plane.GearPercent = _fsuipc.GearPercent;
             _curData.Sim.isGearRetractable = _fsuipc.isGearRetractable;
             _curData.Plane.GroundVelocity = _fsuipc.GroundSpeedKnots;
             _curData.Plane.IAS = _fsuipc.AirpeedKnots;
@@ -276,11 +273,11 @@ namespace CFSUIPC
             _curData.Plane.Vs = _fsuipc.VerticalSpeed;
             _curData.Plane.AmbientWindVelocity = _fsuipc.WindSpeed;
             _curData.Plane.AmbientWindDirection = _fsuipc.WindDirection;
-            // Pressure is divided by 100 and then by 0.02953; e.g. 101325 gives 1013.25 and then
-            // about 34312.
-            _curData.Plane.SeaLevelPressure = _fsuipc.Pressure / 100 / 0.02953;
+            // Pressure is in millibars, kept as such for the sea level pressure and turned into inHg
+            // (times 0.02953) for the ambient pressure; e.g. 1013.25 gives 29.92.
+            _curData.Plane.SeaLevelPressure = _fsuipc.Pressure;
             _curData.Plane.QNHSet = _fsuipc.KohlsmanMb;
-            _curData.Plane.AmbientPressure = _fsuipc.Pressure / 100;
+            _curData.Plane.AmbientPressure = _fsuipc.Pressure * 0.02953;
             if (_fsuipc.HasCrashed)
             {
                 _curData.Sim.CrashFlag = 1;
@@ -346,7 +343,7 @@ namespace CFSUIPC
 
 
                     // Only the non-X-Plane path announces the new aircraft through an event.
-                    RaiseFSEvent(this, new FSEventArgs(FSEventType.PlaneChanged, _curData.Sim.PlaneName));
+                    RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.PlaneChanged, _curData.Sim.PlaneName));
                     _curData.isFullLoaded = true;
                 }
 
@@ -384,11 +381,11 @@ namespace CFSUIPC
                 pauseState = _fsuipc.Paused;
                 if (pauseState == 1)
                 {
-                    RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Paused));
+                    RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.Paused));
                 }
                 else
                 {
-                    RaiseFSEvent.Invoke(this, new FSEventArgs(FSEventType.Unpaused));
+                    RaiseFSEvent?.Invoke(this, new FSEventArgs(FSEventType.Unpaused));
                 }
             }
         }

@@ -956,7 +956,7 @@ namespace CFSUIPC
                 // The offset holds knots times 128, so 32000 becomes 250 kt. True airspeed uses
                 // the same scale.
                 AirpeedKnots = indicatedAirspeed.Value/128.0; // KNOTS
-                GroundSpeedKnots = (groundSpeed.Value / 65536 * 3600 * 0.000539957);
+                GroundSpeedKnots = (groundSpeed.Value / 65536.0 * 3600 * 0.000539957);
                 TrueAirspeed = trueAirspeed.Value / 128.0; //True AIRSPEED
                 FSTime = new DateTime();
                 FSZuluTime = new DateTime();
@@ -1085,9 +1085,10 @@ namespace CFSUIPC
                 if (_failureMinMixtureEngine1)
                 {
                     Int16 MixtureLevelEngine1Short = Convert.ToInt16(_failureMinMixtureEngine1Value * 16384.0);
-                    if (MixtureLevelEngine1 < MixtureLevelEngine1Short)
+                    // The level and the minimum are fractions; only the offset takes the raw value.
+                    if (MixtureLevelEngine1 < _failureMinMixtureEngine1Value)
                     {
-                        MixtureLevelEngine1 = MixtureLevelEngine1Short;
+                        MixtureLevelEngine1 = _failureMinMixtureEngine1Value;
                         MixtureOffsetEngine1.SetValue(MixtureLevelEngine1Short);
                         FSUIPCConnection.Process("Mixture");
                     }
@@ -1195,10 +1196,10 @@ namespace CFSUIPC
                     {
                         Cpayload mypayload = new Cpayload() { Number = i, Value = BitConverter.ToDouble(payloadStations.Value, i * 48) };
                         string charNameEnd=Encoding.UTF8.GetString(myarrayGiven, 32 + (i * 48), 16);
-                        // A name with no terminator gives -1, and Substring then throws. The catch
-                        // below returns the stations already added. The char search is ordinal:
-                        // a culture search for "\0" ignores it and answers 0.
+                        // A name with no terminator fills all 16 bytes. The char search is
+                        // ordinal: a culture search for "\0" ignores it and answers 0.
                         int charPosEnd = charNameEnd.IndexOf('\0');
+                        if (charPosEnd < 0) charPosEnd = charNameEnd.Length;
                         mypayload.Name = charNameEnd.Substring(0, charPosEnd).ToLower();
                         // Names are lowercased first. The crew test runs before the passenger
                         // test, so a name matching both is crew, and anything unmatched is cargo.
