@@ -54,8 +54,6 @@ namespace WCoreWS.Models
 
         public static SCPlane FromSPlane(SPlane splane)
         {
-            SCPlane oSCPlane = new SCPlane();
-
             // Activities is the same list instance as the source's, so a change through either
             // object shows in both. Title goes through the upper-casing setter.
             return new SCPlane
@@ -73,24 +71,22 @@ namespace WCoreWS.Models
                 Isretractablegear = splane.Isretractablegear
             };
         }
-        public static SPlane ToSPlane(SCPlane splane)
+        public static SPlane ToSPlane(SCPlane scplane)
         {
-            SPlane oSPlane= new SPlane();
-
             // As in FromSPlane, Activities is shared with the source, not copied.
             return new SPlane
             {
-                Icao = splane.Icao,
-                Title = splane.Title,
-                Speed = splane.Speed,
-                Range = splane.Range,
-                Simu = splane.Simu,
-                CalsarioId = splane.CalsarioId,
-                Activities = splane.Activities,
-                Categorie = splane.Categorie,
-                Passengers = splane.Passengers,
-                StartOverride = splane.StartOverride,
-                Isretractablegear = splane.Isretractablegear
+                Icao = scplane.Icao,
+                Title = scplane.Title,
+                Speed = scplane.Speed,
+                Range = scplane.Range,
+                Simu = scplane.Simu,
+                CalsarioId = scplane.CalsarioId,
+                Activities = scplane.Activities,
+                Categorie = scplane.Categorie,
+                Passengers = scplane.Passengers,
+                StartOverride = scplane.StartOverride,
+                Isretractablegear = scplane.Isretractablegear
             };
         }
 
