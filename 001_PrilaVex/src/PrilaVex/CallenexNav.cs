@@ -31,28 +31,26 @@ namespace PrilaVex
 		static public double IAS2TAS(double IAS,double alt)
 		{
 			// Rule of thumb: TAS is IAS plus 2% per 1000 ft, so 100 kt at 10000 ft gives 120 kt.
-			double IAS2=IAS*(1.0+0.02*(alt/1000.0));
-			return IAS2;
+			return IAS*(1.0+0.02*(alt/1000.0));
 		}
 		
 		static public double IAS2Mach(double ias,double alt)
 		{
 			// 0.514 converts kt to m/s. NormTemp is in Celsius, so +273 turns it to Kelvin, and
 			// 20*sqrt(K) approximates the speed of sound in m/s.
-			double mach= (IAS2TAS(ias,alt)*0.514) /(20* Math.Sqrt(NormTemp(15,alt)+273));
-			return mach;
+			return (IAS2TAS(ias,alt)*0.514) /(20* Math.Sqrt(NormTemp(15,alt)+273));
 		}
 		
 	
 		static public double TAS2IAS(double TAS,double alt)
 		{
-			return (double)TAS/(1.0+0.02*(alt/1000.0));
+			return TAS/(1.0+0.02*(alt/1000.0));
 		}
 		
 		static public double TimeToGo(double TAS,double dist)
 		{
 			// dist in NM and TAS in knots: 100 NM at 100 kt gives 3600 s.
-			return dist/((double)TAS/3600.0);	//returns secondes
+			return dist/(TAS/3600.0);	//returns secondes
 		}
 		static public double Mach2TAS(double mach,double tempc)
 		{
@@ -65,7 +63,7 @@ namespace PrilaVex
 		{
 			// Lapse rate of 1.9812 °C per 1000 ft: 15 °C at sea level becomes about −4.8 °C at
 			// 10000 ft.
-			return tempsol-(double)altfeet*0.0019812;
+			return tempsol-altfeet*0.0019812;
 		}
 		
 		static public double VVI(double TAS,double angle)
@@ -261,9 +259,9 @@ namespace PrilaVex
 		{
 		    lat				= Math.Floor(lat+0.5);
 		    lon				= Math.Floor(lon+0.5);
-			int lati		=(int) (90+lat);
-			int lonni		=(int) (180+lon);
-   			return mVar[lonni,lati];
+			int latIndex	=(int) (90+lat);
+			int lonIndex	=(int) (180+lon);
+   			return mVar[lonIndex,latIndex];
 		}
 
 		static public double max(double v1, double v2)                           

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace PrilaVex
 {
-    #region "Delegates"
+    #region "Interfaces"
 
     /// <summary>
     /// Contract the client uses to drive a simulator connection, covering the session, events,
@@ -146,7 +146,7 @@ namespace PrilaVex
         event EventHandler<TrafficObjectAssignedArgs>? TrafficObjectAssigned;
     }
 
-    #endregion "Delegates"
+    #endregion "Interfaces"
 
     #region "SimConnect required data"
 

@@ -97,22 +97,22 @@ namespace WMission
 		/// </summary>
 		public static LMission LoadFromFile(string filename)
 		{
-            LMission Lm = null;
+            LMission mission = null;
 			try
 			{
-				Lm = JsonConvert.DeserializeObject<LMission>(System.IO.File.ReadAllText(filename));
-				// The data file is located from Lm.Id in the fixed Documents folder, not next to
+				mission = JsonConvert.DeserializeObject<LMission>(System.IO.File.ReadAllText(filename));
+				// The data file is located from mission.Id in the fixed Documents folder, not next to
 				// filename.
-				MissionData mdata = JsonConvert.DeserializeObject<MissionData>(System.IO.File.ReadAllText(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "\\SmartCIP\\ApplicationData\\Missions\\Mission_" + Lm.Id + "\\" + "MissionData_" + Lm.Id + ".json"));
+				MissionData mdata = JsonConvert.DeserializeObject<MissionData>(System.IO.File.ReadAllText(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "\\SmartCIP\\ApplicationData\\Missions\\Mission_" + mission.Id + "\\" + "MissionData_" + mission.Id + ".json"));
                 // Overrides any data restored from the mission file, so the separate MissionData
                 // file wins.
-                Lm.data = mdata;
+                mission.data = mdata;
 			}
 			catch(Exception)
             {
 
             }
-			return Lm;
+			return mission;
 		}
     }
     /// <summary>
