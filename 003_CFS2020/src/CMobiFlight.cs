@@ -54,14 +54,14 @@ namespace CFS2020
 			_nextLvarIndex = 0;
 			try
 				{
-				sc.MapClientDataNameToID ( MF_GLOBAL_COMMAND, (DEFINITION) DEF_MF_GLOBAL_COMMAND );
-				sc.MapClientDataNameToID ( MF_GLOBAL_RESPONSE, (DEFINITION) 2001 );
-				sc.AddToClientDataDefinition ( (DEFINITION) 2000, 0, STRING_SIZE, 0, 0 );
-				sc.AddToClientDataDefinition ( (DEFINITION) 2001, 0, STRING_SIZE, 0, 0 );
-				sc.RegisterStruct<SIMCONNECT_RECV_CLIENT_DATA, MFString> ( (DEFINITION) 2001 );
-				sc.RequestClientData ( (DEFINITION) DEF_MF_GLOBAL_RESPONSE, (DATA_REQUESTS) DEF_MF_GLOBAL_COMMAND, (DEFINITION) DEF_MF_GLOBAL_RESPONSE,
+				sc.MapClientDataNameToID ( MF_GLOBAL_COMMAND, (DEFINITION) CDA_MF_GLOBAL_COMMAND );
+				sc.MapClientDataNameToID ( MF_GLOBAL_RESPONSE, (DEFINITION) CDA_MF_GLOBAL_RESPONSE );
+				sc.AddToClientDataDefinition ( (DEFINITION) DEF_MF_GLOBAL_COMMAND, 0, STRING_SIZE, 0, 0 );
+				sc.AddToClientDataDefinition ( (DEFINITION) DEF_MF_GLOBAL_RESPONSE, 0, STRING_SIZE, 0, 0 );
+				sc.RegisterStruct<SIMCONNECT_RECV_CLIENT_DATA, MFString> ( (DEFINITION) DEF_MF_GLOBAL_RESPONSE );
+				sc.RequestClientData ( (DEFINITION) CDA_MF_GLOBAL_RESPONSE, (DATA_REQUESTS) REQ_MF_GLOBAL_RESPONSE, (DEFINITION) DEF_MF_GLOBAL_RESPONSE,
 					SIMCONNECT_CLIENT_DATA_PERIOD.ON_SET, SIMCONNECT_CLIENT_DATA_REQUEST_FLAG.DEFAULT, 0, 0, 0 );
-				SendGlobalCommand ( "MF.Clients.Add.SmartCIP" );
+				SendGlobalCommand ( "MF.Clients.Add." + CLIENT_NAME );
 				}
 			catch (Exception)
 				{
@@ -82,9 +82,9 @@ namespace CFS2020
 				{ _retryTimer?.Stop (); return; }
 			try
 				{
-				try { _sc.MapClientDataNameToID ( MF_GLOBAL_COMMAND, (DEFINITION) DEF_MF_GLOBAL_COMMAND ); } catch { }
-				try { _sc.MapClientDataNameToID ( MF_GLOBAL_RESPONSE, (DEFINITION) 2001 ); } catch { }
-				SendGlobalCommand ( "MF.Clients.Add.SmartCIP" );
+				try { _sc.MapClientDataNameToID ( MF_GLOBAL_COMMAND, (DEFINITION) CDA_MF_GLOBAL_COMMAND ); } catch { }
+				try { _sc.MapClientDataNameToID ( MF_GLOBAL_RESPONSE, (DEFINITION) CDA_MF_GLOBAL_RESPONSE ); } catch { }
+				SendGlobalCommand ( "MF.Clients.Add." + CLIENT_NAME );
 				}
 			catch (Exception)
 				{
@@ -106,7 +106,7 @@ namespace CFS2020
 				string resp = ParseString ( data.dwData );
 				// Registration is confirmed only by this exact reply string. Any other global
 				// response is ignored.
-				if (resp == "MF.Clients.Add.SmartCIP.Finished")
+				if (resp == "MF.Clients.Add." + CLIENT_NAME + ".Finished")
 					OnClientRegistered ();
 				return;
 				}
@@ -168,17 +168,17 @@ namespace CFS2020
 				return;
 			try
 				{
-				_sc.MapClientDataNameToID ( MF_CLIENT_COMMAND, (DEFINITION) DEF_CLIENT_COMMAND );
+				_sc.MapClientDataNameToID ( MF_CLIENT_COMMAND, (DEFINITION) CDA_CLIENT_COMMAND );
 				_sc.MapClientDataNameToID ( MF_CLIENT_LVARS, (DEFINITION) CDA_CLIENT_LVARS );
-				_sc.MapClientDataNameToID ( MF_CLIENT_RESPONSE, (DEFINITION) DEF_CLIENT_RESPONSE );
-				try { _sc.CreateClientData ( (DEFINITION) DEF_CLIENT_COMMAND, STRING_SIZE, SIMCONNECT_CREATE_CLIENT_DATA_FLAG.DEFAULT ); } catch { }
-				try { _sc.CreateClientData ( (DEFINITION) DEF_CLIENT_RESPONSE, STRING_SIZE, SIMCONNECT_CREATE_CLIENT_DATA_FLAG.DEFAULT ); } catch { }
+				_sc.MapClientDataNameToID ( MF_CLIENT_RESPONSE, (DEFINITION) CDA_CLIENT_RESPONSE );
+				try { _sc.CreateClientData ( (DEFINITION) CDA_CLIENT_COMMAND, STRING_SIZE, SIMCONNECT_CREATE_CLIENT_DATA_FLAG.DEFAULT ); } catch { }
+				try { _sc.CreateClientData ( (DEFINITION) CDA_CLIENT_RESPONSE, STRING_SIZE, SIMCONNECT_CREATE_CLIENT_DATA_FLAG.DEFAULT ); } catch { }
 				_sc.AddToClientDataDefinition ( (DEFINITION) DEF_CLIENT_COMMAND, 0, STRING_SIZE, 0, 0 );
 				_sc.AddToClientDataDefinition ( (DEFINITION) DEF_CLIENT_RESPONSE, 0, STRING_SIZE, 0, 0 );
 				_sc.RegisterStruct<SIMCONNECT_RECV_CLIENT_DATA, MFString> ( (DEFINITION) DEF_CLIENT_RESPONSE );
 				// CHANGED means a response arrives only when the area's contents differ from the
 				// last one sent.
-				_sc.RequestClientData ( (DEFINITION) DEF_CLIENT_RESPONSE, (DATA_REQUESTS) REQ_CLIENT_RESPONSE, (DEFINITION) DEF_CLIENT_RESPONSE,
+				_sc.RequestClientData ( (DEFINITION) CDA_CLIENT_RESPONSE, (DATA_REQUESTS) REQ_CLIENT_RESPONSE, (DEFINITION) DEF_CLIENT_RESPONSE,
 					SIMCONNECT_CLIENT_DATA_PERIOD.ON_SET, SIMCONNECT_CLIENT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0 );
 				// Set before the pending replay, because SubscribeLVar sends through
 				// SendClientCommand, which does nothing while IsReady is false.
@@ -229,7 +229,7 @@ namespace CFS2020
 				return;
 			try
 				{
-				_sc.SetClientData ( (DEFINITION) DEF_MF_GLOBAL_COMMAND, (DEFINITION) DEF_MF_GLOBAL_COMMAND,
+				_sc.SetClientData ( (DEFINITION) CDA_MF_GLOBAL_COMMAND, (DEFINITION) DEF_MF_GLOBAL_COMMAND,
 					SIMCONNECT_CLIENT_DATA_SET_FLAG.DEFAULT, 0, MakeString ( cmd ) );
 				}
 			catch (Exception)
@@ -242,7 +242,7 @@ namespace CFS2020
 				return;
 			try
 				{
-				_sc.SetClientData ( (DEFINITION) DEF_CLIENT_COMMAND, (DEFINITION) DEF_CLIENT_COMMAND,
+				_sc.SetClientData ( (DEFINITION) CDA_CLIENT_COMMAND, (DEFINITION) DEF_CLIENT_COMMAND,
 					SIMCONNECT_CLIENT_DATA_SET_FLAG.DEFAULT, 0, MakeString ( cmd ) );
 				}
 			catch (Exception)

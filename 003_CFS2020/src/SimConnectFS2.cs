@@ -19,7 +19,7 @@ namespace CFS2020
         private const int WM_USER_SIMCONNECT = 1026;
 
         private SimConnect simconnect = null;
-        private enum hSimconnect
+        private enum NotificationGroup
         {
             group1 = 0
         }
@@ -210,9 +210,9 @@ namespace CFS2020
                 simconnect.MapClientEventToSimEvent(EVENTS.PAUSE_SET, "PAUSE_SET");
                 simconnect.MapClientEventToSimEvent(EVENTS.PAUSE_EX1_SET, "PAUSE_EX1_SET");
                 simconnect.MapClientEventToSimEvent(EVENTS.SIM_RATE_DECR, "SIM_RATE_DECR");
-                simconnect.AddClientEventToNotificationGroup(hSimconnect.group1, EVENTS.SIM_RATE_DECR, false);
+                simconnect.AddClientEventToNotificationGroup(NotificationGroup.group1, EVENTS.SIM_RATE_DECR, false);
                 simconnect.MapClientEventToSimEvent(EVENTS.SIM_RATE_INCR, "SIM_RATE_INCR");
-                simconnect.AddClientEventToNotificationGroup(hSimconnect.group1, EVENTS.SIM_RATE_INCR, false);
+                simconnect.AddClientEventToNotificationGroup(NotificationGroup.group1, EVENTS.SIM_RATE_INCR, false);
 
                 // READ
                 simconnect.AddToDataDefinition(DEFINITION.RefreshDataStruct, "Plane Heading Degrees True", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
@@ -274,9 +274,9 @@ namespace CFS2020
 
                 // With CHANGED, these periodic requests return data only when a value has changed
                 // since the last send.
-                simconnect.RequestDataOnSimObject(DATA_REQUESTS.RefreshDataRequest, DEFINITION.RefreshDataStruct, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
-                simconnect.RequestDataOnSimObject(DATA_REQUESTS.ExitTypeRequest, DEFINITION.ExitTypeStruct, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
-                simconnect.RequestDataOnSimObject(DATA_REQUESTS.ExitOpenRequest, DEFINITION.ExitOpenStruct, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
+                simconnect.RequestDataOnSimObject(DATA_REQUESTS.RefreshDataRequest, DEFINITION.RefreshDataStruct, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
+                simconnect.RequestDataOnSimObject(DATA_REQUESTS.ExitTypeRequest, DEFINITION.ExitTypeStruct, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
+                simconnect.RequestDataOnSimObject(DATA_REQUESTS.ExitOpenRequest, DEFINITION.ExitOpenStruct, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
 
                 foreach (System.Enum ev in _curData.Events.Keys)
                 {
@@ -564,7 +564,7 @@ namespace CFS2020
 
                 }
                 if (simconnect != null)
-                    simconnect.Text(xtype, (float)seconds, DEFINITION.Text, message);
+                    simconnect.Text(xtype, seconds, DEFINITION.Text, message);
             }
             catch (Exception)
             {
@@ -607,12 +607,12 @@ namespace CFS2020
             ns = Math.Min(ns, 20);
             for (int i = 0; i < ns; i++)
             {
-                simconnect.AddToDataDefinition((DEFINITIONS)(300 + i),
+                simconnect.AddToDataDefinition(DEFINITIONS.PayloadWeight + i,
                                                "PAYLOAD STATION WEIGHT:" + (i + 1).ToString(),
                                                    "pounds",
                                                    SIMCONNECT_DATATYPE.FLOAT64, 0.0f,
                                                    SimConnect.SIMCONNECT_UNUSED);
-                simconnect.RegisterDataDefineStruct<double>((DEFINITIONS)(300 + i));
+                simconnect.RegisterDataDefineStruct<double>(DEFINITIONS.PayloadWeight + i);
             }
             // The arrays are sized to the capped count. Every index loop over them also stops at
             // 20.
@@ -625,13 +625,6 @@ namespace CFS2020
         private void simconnect_OnRecvSimobjectData(SimConnect sender, SIMCONNECT_RECV_SIMOBJECT_DATA recEvent)
         {
             ReceiveData((DATA_REQUESTS)recEvent.dwRequestID, recEvent);
-
-            switch (recEvent.dwRequestID)
-            {
-                case 0:  // get sim Data
-                    StSim simStruct = (StSim)recEvent.dwData[0];
-                    break;
-            }
 
             return;
         }
@@ -662,7 +655,7 @@ namespace CFS2020
                     /// Refresh Payload values, from the loaded aircraft's config
                     if (isFirstData && _curData.isFullLoaded && _curData.Sim.PayloadStationCount != 0)
                     {
-                        InitPayload2((int)_curData.Sim.PayloadStationCount);
+                        InitPayload2(_curData.Sim.PayloadStationCount);
                         isFirstData = false;
                     }
 
@@ -727,9 +720,9 @@ namespace CFS2020
                     // Request ids from 300 upward are the per-station weight requests, so id 302
                     // fills station index 2. The same offset is used for the definition ids in
                     // InitPayload2 and timer1_Tick.
-                    if (data.dwRequestID >= 300)
+                    if (data.dwRequestID >= (uint)DATA_REQUESTS.PayloadWeight)
                     {
-                        uint index = data.dwRequestID - 300;
+                        uint index = data.dwRequestID - (uint)DATA_REQUESTS.PayloadWeight;
                         _curData.PayloadWeights[index] = (double)data.dwData[0];
                         // The matching Cpayload is found by its Number, which InitPayload2 assigns
                         // from 0 in station order.
@@ -746,13 +739,13 @@ namespace CFS2020
             _curData.Payloads = new List<Cpayload>();
             for (int i = 0; i < ns; i++)
             {
-                simconnect.ClearDataDefinition((DEFINITIONS)(300 + i));
-                simconnect.AddToDataDefinition((DEFINITIONS)(300 + i),
+                simconnect.ClearDataDefinition(DEFINITIONS.PayloadWeight + i);
+                simconnect.AddToDataDefinition(DEFINITIONS.PayloadWeight + i,
                                                "PAYLOAD STATION WEIGHT:" + (i + 1).ToString(),
                                                    "pounds",
                                                    SIMCONNECT_DATATYPE.FLOAT64, 0.0f,
                                                    SimConnect.SIMCONNECT_UNUSED);
-                simconnect.RegisterDataDefineStruct<double>((DEFINITIONS)(300 + i));
+                simconnect.RegisterDataDefineStruct<double>(DEFINITIONS.PayloadWeight + i);
 
                 //20200528 build payload empty...
                 _curData.Payloads.Add(new Cpayload { Number = i });
@@ -927,7 +920,7 @@ namespace CFS2020
                     if (i > 19) break;
                     // récupère que si on n'a pas de valeur, sinon personne ne peut les modifier
                     if (_curData.PayloadWeights[i] == 0)
-                        simconnect.RequestDataOnSimObjectType((DATA_REQUESTS)(300 + i), (DEFINITIONS)(300 + i), 0, SIMCONNECT_SIMOBJECT_TYPE.USER);
+                        simconnect.RequestDataOnSimObjectType(DATA_REQUESTS.PayloadWeight + i, DEFINITIONS.PayloadWeight + i, 0, SIMCONNECT_SIMOBJECT_TYPE.USER);
                 }
             }
         }
@@ -1018,7 +1011,7 @@ namespace CFS2020
 
         public void TransmitEvent(Enum group, Enum simevent)
         {
-            simconnect.TransmitClientEvent(0, simevent, (uint)0, group, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+            simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, simevent, 0, group, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
         }
 
         public bool LoadWeatherTheme(string theme)
@@ -1050,10 +1043,10 @@ namespace CFS2020
                 simconnect.SetSystemEventState(SYSTEMEVENTS.FRAME, SIMCONNECT_STATE.OFF);
                 if (isMinus)
                     simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER,
-                                            EVENTS.SIM_RATE_DECR, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
+                                            EVENTS.SIM_RATE_DECR, 1, NotificationGroup.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
                 else
                     simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER,
-                                            EVENTS.SIM_RATE_INCR, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
+                                            EVENTS.SIM_RATE_INCR, 1, NotificationGroup.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
                 simconnect.SetSystemEventState(SYSTEMEVENTS.FRAME, SIMCONNECT_STATE.ON);
 
                 ret = true;
@@ -1077,8 +1070,6 @@ namespace CFS2020
                 // is sent.
                 if (_curData.Sim.SimulationRate == 64) cnt = 6;
                 else
-                    if (_curData.Sim.SimulationRate == 64) cnt = 6;
-                else
                     if (_curData.Sim.SimulationRate == 32) cnt = 5;
                 else
                     if (_curData.Sim.SimulationRate == 16) cnt = 4;
@@ -1090,7 +1081,7 @@ namespace CFS2020
                     if (_curData.Sim.SimulationRate == 2) cnt = 1;
                 for (int i = 0; i < cnt; i++)
                 {
-                    simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.SIM_RATE_DECR, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
+                    simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.SIM_RATE_DECR, 1, NotificationGroup.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
                 }
                 simconnect.SetSystemEventState(SYSTEMEVENTS.FRAME, SIMCONNECT_STATE.ON);
 
@@ -1109,11 +1100,11 @@ namespace CFS2020
             {
                 if (isPause)
                 {
-                    simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.PAUSE, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+                    simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.PAUSE, 1, NotificationGroup.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
                 }
                 else
                 {
-                    simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.UNPAUSE, 0, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+                    simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.UNPAUSE, 0, NotificationGroup.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
                 }
 
             }
@@ -1355,7 +1346,7 @@ namespace CFS2020
                 posdata.Speed = wp.Speed;
 
                 // Object id 0 addresses the user aircraft, so this moves the player's own plane.
-                simconnect.SetDataOnSimObject(DEFINITIONS.PositionData, 0, SIMCONNECT_DATA_SET_FLAG.DEFAULT, posdata);
+                simconnect.SetDataOnSimObject(DEFINITIONS.PositionData, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_DATA_SET_FLAG.DEFAULT, posdata);
                 ret = true;
             }
             catch (Exception)
@@ -1368,8 +1359,6 @@ namespace CFS2020
         {
             try
             {
-                MetarData md = new MetarData();
-                md.metar = metar;
                 // The observation is applied for 5 seconds.
                 simconnect.WeatherSetObservation(5, metar);
             }
@@ -1387,7 +1376,7 @@ namespace CFS2020
         {
             try
             {
-                simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, newEvent, data, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+                simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, newEvent, data, NotificationGroup.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
 
             }
             catch
@@ -1457,7 +1446,7 @@ namespace CFS2020
         }
         #endregion
 
-        #region iFlightSimulatorCore Members
+        #region IBaseSimConnectWrapper Members
 
         public void SetStandardPause(bool isPaused)
         {
@@ -1465,8 +1454,8 @@ namespace CFS2020
             {
                 // PAUSE_SET takes 1 to pause and 0 to resume.
                 uint iPause = isPaused ? (uint)1 : (uint)0;
-                simconnect.TransmitClientEvent(0,
-                                        EVENTS.PAUSE_SET, iPause, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+                simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER,
+                                        EVENTS.PAUSE_SET, iPause, NotificationGroup.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
             }
             catch (Exception)
             {
@@ -1479,8 +1468,8 @@ namespace CFS2020
             try
             {
                 uint iPause = isPaused ? (uint)1 : (uint)0;
-                simconnect.TransmitClientEvent(0,
-                                        EVENTS.PAUSE_EX1_SET, iPause, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+                simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER,
+                                        EVENTS.PAUSE_EX1_SET, iPause, NotificationGroup.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
             }
             catch (Exception)
             {
