@@ -26,7 +26,7 @@ namespace CP3D
     private SimData _curData;
     public event EventHandler<FSEventArgs> RaiseFSEvent;
 
-    enum hSimconnect { group1 }
+    enum NotificationGroup { group1 }
     bool isFirstData = true;
     bool flightLoaded;
     private string requestFlightPath = "";
@@ -104,7 +104,7 @@ namespace CP3D
         {
           Timer1.Stop();
           /// Unsubscribe from sim events
-          simconnect.OnRecvEventFrame -= simconnect_OnRecvSysEventFame;
+          simconnect.OnRecvEventFrame -= simconnect_OnRecvSysEventFrame;
           simconnect.OnRecvOpen -= new SimConnect.RecvOpenEventHandler(simconnect_OnRecvOpen);
           simconnect.OnRecvQuit -= new SimConnect.RecvQuitEventHandler(simconnect_OnRecvQuit);
           simconnect.OnRecvException -= new SimConnect.RecvExceptionEventHandler(simconnect_OnRecvException);
@@ -162,7 +162,7 @@ namespace CP3D
         simconnect.OnRecvSimobjectData += new SimConnect.RecvSimobjectDataEventHandler(simconnect_OnRecvSimobjectData);
 
         simconnect.OnRecvEvent += new SimConnect.RecvEventEventHandler(simconnect_OnRecvEvent);
-        simconnect.OnRecvEventFrame += simconnect_OnRecvSysEventFame;
+        simconnect.OnRecvEventFrame += simconnect_OnRecvSysEventFrame;
         simconnect.OnRecvAssignedObjectId += simconnect_OnRecvAssignedObjectId;
 
 
@@ -172,10 +172,10 @@ namespace CP3D
         simconnect.RequestSystemState(DATA_REQUESTS.ACPath, "AircraftLoaded");
 
         simconnect.MapClientEventToSimEvent(EVENTS.SIM_RATE_DECR, "SIM_RATE_DECR");
-        simconnect.AddClientEventToNotificationGroup(hSimconnect.group1, EVENTS.SIM_RATE_DECR, false);
+        simconnect.AddClientEventToNotificationGroup(NotificationGroup.group1, EVENTS.SIM_RATE_DECR, false);
         simconnect.MapClientEventToSimEvent(EVENTS.SIM_RATE_INCR, "SIM_RATE_INCR");
-        simconnect.AddClientEventToNotificationGroup(hSimconnect.group1, EVENTS.SIM_RATE_INCR, false);
-        simconnect.SetNotificationGroupPriority(hSimconnect.group1, SimConnect.SIMCONNECT_GROUP_PRIORITY_HIGHEST);
+        simconnect.AddClientEventToNotificationGroup(NotificationGroup.group1, EVENTS.SIM_RATE_INCR, false);
+        simconnect.SetNotificationGroupPriority(NotificationGroup.group1, SimConnect.SIMCONNECT_GROUP_PRIORITY_HIGHEST);
         simconnect.MapClientEventToSimEvent(EVENTS.PAUSE, "PAUSE_ON");
         simconnect.MapClientEventToSimEvent(EVENTS.UNPAUSE, "PAUSE_OFF");
 
@@ -236,9 +236,9 @@ namespace CP3D
 
         // With the CHANGED flag, data arrives only when a value differs from the last report,
         // checked at most once a second.
-        simconnect.RequestDataOnSimObject(DATA_REQUESTS.RefreshDataRequest, DEFINITION.RefreshDataStruct, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
-        simconnect.RequestDataOnSimObject(DATA_REQUESTS.ExitTypeRequest, DEFINITION.ExitTypeStruct, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
-        simconnect.RequestDataOnSimObject(DATA_REQUESTS.ExitOpenRequest, DEFINITION.ExitOpenStruct, 0, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
+        simconnect.RequestDataOnSimObject(DATA_REQUESTS.RefreshDataRequest, DEFINITION.RefreshDataStruct, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
+        simconnect.RequestDataOnSimObject(DATA_REQUESTS.ExitTypeRequest, DEFINITION.ExitTypeStruct, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
+        simconnect.RequestDataOnSimObject(DATA_REQUESTS.ExitOpenRequest, DEFINITION.ExitOpenStruct, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_PERIOD.SECOND, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
 
 
         // Every extra event in the SimData table is mapped and put in the Sim group, so those events
@@ -288,7 +288,7 @@ namespace CP3D
       // Raise the event in a thread-safe manner using the ?. operator.
       raiseEvent?.Invoke(this, e);
     }
-    void simconnect_OnRecvSysEventFame(SimConnect sender, SIMCONNECT_RECV_EVENT_FRAME recEvent)
+    void simconnect_OnRecvSysEventFrame(SimConnect sender, SIMCONNECT_RECV_EVENT_FRAME recEvent)
     {
       // The frame rate is cut to an int, so a 0.5x rate is stored as 0 and a 1.5x rate as 1.
       _curData.SimulationRate = (int)recEvent.fSimSpeed;
@@ -349,10 +349,10 @@ namespace CP3D
 
     public void WriteDateAndTime(DateTime utc)
     {
-      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, TEvents.ZULU_YEAR_SET, (uint)utc.Year, NOTIF_GROUP.ZULU_YEAR_SET, 0);
-      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, TEvents.ZULU_DAY_SET, (uint)utc.DayOfYear, NOTIF_GROUP.ZULU_DAY_SET, 0);
-      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, TEvents.ZULU_HOURS_SET, (uint)utc.Hour, NOTIF_GROUP.ZULU_HOURS_SET, 0);
-      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, TEvents.ZULU_MINUTES_SET, (uint)utc.Minute, NOTIF_GROUP.ZULU_MINUTES_SET, 0);
+      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, TEvents.ZULU_YEAR_SET, (uint)utc.Year, NOTIF_GROUP.ZULU_YEAR_SET, SIMCONNECT_EVENT_FLAG.DEFAULT);
+      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, TEvents.ZULU_DAY_SET, (uint)utc.DayOfYear, NOTIF_GROUP.ZULU_DAY_SET, SIMCONNECT_EVENT_FLAG.DEFAULT);
+      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, TEvents.ZULU_HOURS_SET, (uint)utc.Hour, NOTIF_GROUP.ZULU_HOURS_SET, SIMCONNECT_EVENT_FLAG.DEFAULT);
+      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, TEvents.ZULU_MINUTES_SET, (uint)utc.Minute, NOTIF_GROUP.ZULU_MINUTES_SET, SIMCONNECT_EVENT_FLAG.DEFAULT);
     }
 
     public void WriteMessage(string message, MessageTypeEnum type = MessageTypeEnum.Info, short seconds = 5)
@@ -494,7 +494,7 @@ namespace CP3D
           // weight are not polled.
           if (_curData.PayloadWeights[istation] == 0)
           {
-            simconnect.RequestDataOnSimObjectType((DATA_REQUESTS)300 + istation, (DEFINITIONS)300 + istation, 0, SIMCONNECT_SIMOBJECT_TYPE.USER);
+            simconnect.RequestDataOnSimObjectType(DATA_REQUESTS.PayloadWeight + istation, DEFINITIONS.PayloadWeight + istation, 0, SIMCONNECT_SIMOBJECT_TYPE.USER);
           }
         }
       }
@@ -524,9 +524,9 @@ namespace CP3D
       _curData.Payloads = new List<Cpayload>();
       for (int istation = 0; istation < ns; istation++)
       {
-        simconnect.ClearDataDefinition((DEFINITIONS)(300 + istation));
-        simconnect.AddToDataDefinition((DEFINITIONS)(300 + istation), "PAYLOAD STATION WEIGHT:" + (istation + 1).ToString(), "pounds", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
-        simconnect.RegisterDataDefineStruct<Double>((DEFINITIONS)(300 + istation));
+        simconnect.ClearDataDefinition(DEFINITIONS.PayloadWeight + istation);
+        simconnect.AddToDataDefinition(DEFINITIONS.PayloadWeight + istation, "PAYLOAD STATION WEIGHT:" + (istation + 1).ToString(), "pounds", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
+        simconnect.RegisterDataDefineStruct<Double>(DEFINITIONS.PayloadWeight + istation);
         _curData.Payloads.Add(new Cpayload() { Number = istation });
       }
       // The weight and name arrays are sized to the capped count. SetPayload walks them by index.
@@ -673,7 +673,7 @@ namespace CP3D
     public void TransmitEvent(Enum group, Enum simevent)
     {
       // Object 0 is the user aircraft.
-      simconnect.TransmitClientEvent(0, simevent, 0, group, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+      simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, simevent, 0, group, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
     }
     public bool LoadWeatherTheme(string theme)
     {
@@ -698,11 +698,11 @@ namespace CP3D
         simconnect.SetSystemEventState(SYSTEMEVENTS.FRAME, SIMCONNECT_STATE.OFF);
         if (isMinus)
         {
-          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.SIM_RATE_DECR, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
+          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.SIM_RATE_DECR, 1, NotificationGroup.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
         }
         else
         {
-          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.SIM_RATE_INCR, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
+          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.SIM_RATE_INCR, 1, NotificationGroup.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
         }
         simconnect.SetSystemEventState(SYSTEMEVENTS.FRAME, SIMCONNECT_STATE.ON);
         ret = true;
@@ -724,8 +724,6 @@ namespace CP3D
         // 8x takes 3 steps to reach 1x. Other values send nothing.
         if (_curData.Sim.SimulationRate == 64)
           cnt = 6;
-        else if (_curData.Sim.SimulationRate == 64)
-          cnt = 6;
         else if (_curData.Sim.SimulationRate == 32)
           cnt = 5;
         else if (_curData.Sim.SimulationRate == 16)
@@ -738,7 +736,7 @@ namespace CP3D
           cnt = 1;
         for (int i = 0; i < cnt; i++)
         {
-          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.SIM_RATE_DECR, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
+          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.SIM_RATE_DECR, 1, NotificationGroup.group1, SIMCONNECT_EVENT_FLAG.DEFAULT);
         }
         simconnect.SetSystemEventState(SYSTEMEVENTS.FRAME, SIMCONNECT_STATE.ON);
         ret = true;
@@ -755,11 +753,11 @@ namespace CP3D
       {
         if (isPause)
         {
-          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.PAUSE, 1, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.PAUSE, 1, NotificationGroup.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
         }
         else
         {
-          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.UNPAUSE, 0, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+          simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, EVENTS.UNPAUSE, 0, NotificationGroup.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
         }
 
       }
@@ -779,7 +777,7 @@ namespace CP3D
       }
       // Request ids of 1000 and above are traffic spawns. Their assigned ids are passed on through
       // TrafficObjectAssigned.
-      if (data.dwRequestID >= 1000)
+      if (data.dwRequestID >= (uint)DATA_REQUESTS.FSTrafficSpawn)
       {
         try
         {
@@ -813,7 +811,7 @@ namespace CP3D
 
         // reqId is returned in the assigned-object reply, so callers must use values of 1000 or
         // more for it to be passed on.
-        simconnect.AICreateNonATCAircraft(title, tailNumber, initPos, (DATA_REQUESTS)(int)reqId);
+        simconnect.AICreateNonATCAircraft(title, tailNumber, initPos, (DATA_REQUESTS)reqId);
         return true;
       }
       catch (Exception ex)
@@ -927,20 +925,20 @@ namespace CP3D
           // first.
           simconnect.ClearDataDefinition(DEFINITIONS.SpawnWaypoints);
           simconnect.AddToDataDefinition(DEFINITIONS.SpawnWaypoints, "AI WAYPOINT LIST", "number", SIMCONNECT_DATATYPE.WAYPOINT, 0, SimConnect.SIMCONNECT_UNUSED);
-          SIMCONNECT_DATA_WAYPOINT[] taw = new SIMCONNECT_DATA_WAYPOINT[wpts.Count];
+          SIMCONNECT_DATA_WAYPOINT[] wayPoints = new SIMCONNECT_DATA_WAYPOINT[wpts.Count];
           for (int i = 0; i < wpts.Count; i++)
           {
             if (i == wpts.Count - 1)
-              taw[i].Flags = (uint)(SIMCONNECT_WAYPOINT_FLAGS.WRAP_TO_FIRST | SIMCONNECT_WAYPOINT_FLAGS.SPEED_REQUESTED);
+              wayPoints[i].Flags = (uint)(SIMCONNECT_WAYPOINT_FLAGS.WRAP_TO_FIRST | SIMCONNECT_WAYPOINT_FLAGS.SPEED_REQUESTED);
             else
-              taw[i].Flags = (uint)(SIMCONNECT_WAYPOINT_FLAGS.SPEED_REQUESTED);
-            taw[i].Altitude = wpts[i].Altitude;
-            taw[i].Latitude = wpts[i].Latitude;
-            taw[i].Longitude = wpts[i].Longitude;
-            taw[i].ktsSpeed = wpts[i].KtsSpeed;
+              wayPoints[i].Flags = (uint)(SIMCONNECT_WAYPOINT_FLAGS.SPEED_REQUESTED);
+            wayPoints[i].Altitude = wpts[i].Altitude;
+            wayPoints[i].Latitude = wpts[i].Latitude;
+            wayPoints[i].Longitude = wpts[i].Longitude;
+            wayPoints[i].ktsSpeed = wpts[i].KtsSpeed;
           }
-          object[] data = new object[taw.Length];
-          taw.CopyTo(data, 0);
+          object[] data = new object[wayPoints.Length];
+          wayPoints.CopyTo(data, 0);
           simconnect.SetDataOnSimObject(DEFINITIONS.SpawnWaypoints, objectid, SIMCONNECT_DATA_SET_FLAG.DEFAULT, data);
 
 
@@ -985,7 +983,7 @@ namespace CP3D
 
     public bool MovePlane(GeoCoordinate wp)
     {
-      bool blrt = false;
+      bool ret = false;
       try
       {
         PositionData pos;
@@ -997,13 +995,13 @@ namespace CP3D
         pos.Heading = wp.Course;
         pos.Speed = wp.Speed;
         // Object 0 is the user aircraft. The fields go in the order of the PositionData definition.
-        simconnect.SetDataOnSimObject(PrilaVex.DEFINITIONS.PositionData, 0, SIMCONNECT_DATA_SET_FLAG.DEFAULT, pos);
-        blrt = true;
+        simconnect.SetDataOnSimObject(PrilaVex.DEFINITIONS.PositionData, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_DATA_SET_FLAG.DEFAULT, pos);
+        ret = true;
       }
       catch (Exception)
       {
       }
-      return blrt;
+      return ret;
     }
 
     public void SetMetar(string metar)
@@ -1023,7 +1021,7 @@ namespace CP3D
     {
       try
       {
-        simconnect.TransmitClientEvent(0, newEvent, data, hSimconnect.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+        simconnect.TransmitClientEvent(SimConnect.SIMCONNECT_OBJECT_ID_USER, newEvent, data, NotificationGroup.group1, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
       }
       catch
       {
