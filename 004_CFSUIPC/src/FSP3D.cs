@@ -258,7 +258,7 @@ namespace CFSUIPC
             _curData.Plane.GearPercent = _fsuipc.GearPercent;
             _curData.Sim.isGearRetractable = _fsuipc.isGearRetractable;
             _curData.Plane.GroundVelocity = _fsuipc.GroundSpeedKnots;
-            _curData.Plane.IAS = _fsuipc.AirpeedKnots;
+            _curData.Plane.IAS = _fsuipc.AirspeedKnots;
             _curData.Plane.OverspeedWarning = _fsuipc.OverspeedWarning;
             _curData.Plane.ParkingBrake = _fsuipc.ParkingBrake;
             _curData.Plane.PlaneAltAboveGround = _fsuipc.Agl;
@@ -455,19 +455,16 @@ namespace CFSUIPC
 
         public void TransmitEvent(Enum group, Enum simevent)
         {
-            ;
         }
 
         public bool LoadWeatherTheme(string theme)
         {
-            bool result = true;
-            return result;
+            return true;
         }
 
         public bool SetData(Enum defid, double dvalue)
         {
-            bool result = true;
-            return result;
+            return true;
         }
 
         /// <summary>
@@ -485,37 +482,37 @@ namespace CFSUIPC
         }
         public string SetPayload(string stationname, double weight)
         {
-            var plannedLoad = "KO";
+            var result = "KO";
             try
             {
                 Cpayload station = _curData.Payloads.Where(x => x.Name == stationname).FirstOrDefault();
                 if (station != null)
                 {
                     _fsuipc.WritePayload(station.Number, weight);
-                    plannedLoad = "OK";
+                    result = "OK";
                 }
             }
             catch (Exception ex)
             {
-                plannedLoad = "KO:" + ex.Message;
+                result = "KO:" + ex.Message;
             }
-            return plannedLoad;
+            return result;
         }
         public string SetFuel(double volume)
         {
-            var plannedLoad = "KO";
+            var result = "KO";
             try
             {
                 // Every tank gets the same level: the volume in gallons over the total capacity.
                 _fsuipc.WriteFuelLevel(volume / _curData.FuelCapacity());
-                plannedLoad = "OK";
+                result = "OK";
             }
             catch (Exception ex)
             {
-                plannedLoad = "KO:" + ex.Message;
+                result = "KO:" + ex.Message;
             }
 
-            return plannedLoad;
+            return result;
         }
 
         public void WriteDateAndTime(DateTime utc)
@@ -579,20 +576,17 @@ namespace CFSUIPC
 
         public bool SpawnObject(Object2Spawn obj)
         {
-            bool result = true;
-            return result;
+            return true;
         }
 
         public bool SetSOWaypoints(uint objectid, List<SpawnObjectWaypoint> wpts)
         {
-            bool result = true;
-            return result;
+            return true;
         }
 
         public bool LoadFlightPlan(string fpath)
         {
-            bool result = true;
-            return result;
+            return true;
         }
 
         public bool MovePlane(GeoCoordinate wp)
@@ -613,8 +607,7 @@ namespace CFSUIPC
 
         public bool DespawnLastObject()
         {
-            bool result = true;
-            return result;
+            return true;
         }
 
         public void SetMetar(string metar)

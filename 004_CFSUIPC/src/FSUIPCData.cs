@@ -57,7 +57,7 @@ namespace CFSUIPC
         double _altitude;
         double _radioAltitude;
         double _compass;
-        double _airpeedKnots;
+        double _airspeedKnots;
         double _distanceFromDestination;
         double _bearingToDestination;
         bool _planeOnRunway;
@@ -188,17 +188,17 @@ namespace CFSUIPC
 
 
 
-        public double AirpeedKnots
+        public double AirspeedKnots
         {
             get
             {
-                return _airpeedKnots;
+                return _airspeedKnots;
             }
             set
             {                    
-                if (_airpeedKnots != value)
+                if (_airspeedKnots != value)
                 {
-                    _airpeedKnots = value;
+                    _airspeedKnots = value;
                
                 }
             }
@@ -679,7 +679,7 @@ namespace CFSUIPC
       
         private Offset<int> initialPositionWithAirspeed = new Offset<int>(0x558);
         private Offset<int> trueAirspeed = new Offset<int>(0x2B8); //true airspeed
-        private Offset<int> indicatedAirspeed = new Offset<int>(0x2BC);//Airpeed indicated: KNOTS * 128
+        private Offset<int> indicatedAirspeed = new Offset<int>(0x2BC);//Airspeed indicated: KNOTS * 128
         private Offset<int> groundSpeed = new Offset<int>(0x2B4);// groundspeed / 65536 * 3600 * 0.000539957 to convert in knots
         private Offset<int> groundAltitude = new Offset<int>(0x20);
         private Offset<short> crashed = new Offset<short>(0x840); // detect crashed
@@ -691,7 +691,7 @@ namespace CFSUIPC
         private Offset<int> bank = new Offset<int>(0x57c);//aircraft bank rigt/left
         private Offset<int> altimeterAltitude = new Offset<int>(0x3324); //altimeter  altitude
         private Offset<double> gForce = new Offset<double>(0x1140);//Double gforce
-        private Offset<double> totalVelocity = new Offset<double>(0x34c8); //total airpeed m/s
+        private Offset<double> totalVelocity = new Offset<double>(0x34c8); //total airspeed m/s
         private Offset<double> pressureAltitude = new Offset<double>(0x34B0); //pressure altitude m
         private Offset<short> altimeterSetting = new Offset<short>(0x330);//altimeter setting 0x330
         private Offset<int> verticalSpeedAtTouchdown = new Offset<int>(0x30C); //#V/S at Touchdown x 256
@@ -735,7 +735,7 @@ namespace CFSUIPC
 
         private Offset<byte> engineType = new Offset<byte>("AircraftType", 0x609);//byte
         private Offset<short> numberOfEngines = new Offset<short>("AircraftType", 0xAEC);//Short
-        private Offset<double> designSpeedVSO = new Offset<double>("AircraftType", 0x538);
+        private Offset<double> designSpeedVS0 = new Offset<double>("AircraftType", 0x538);
         private Offset<double> designSpeedVS1 = new Offset<double>("AircraftType", 0x540);
         private Offset<double> designSpeedVC = new Offset<double>("AircraftType", 0x548);
         private Offset<int> maximumGrossWeight = new Offset<int>("AircraftType", 0x1334);
@@ -769,7 +769,7 @@ namespace CFSUIPC
         private Offset<int> fuelCentreLevel = new Offset<int>("Payloads", 0xB74);//Int
         private Offset<int> fuelCentreLevel2 = new Offset<int>("Payloads", 0x1244);//Int
         private Offset<int> fuelCentreLevel3 = new Offset<int>("Payloads", 0x124C);//Int
-        private Offset<int> fuelExternalevel1 = new Offset<int>("Payloads", 0x1254);
+        private Offset<int> fuelExternalLevel1 = new Offset<int>("Payloads", 0x1254);
         private Offset<int> fuelExternalLevel2 = new Offset<int>("Payloads", 0x125C);
         private Offset<int> fuelLeftAuxLevel = new Offset<int>("Payloads", 0xB84);//Int
         private Offset<int> fuelLeftMainLevel = new Offset<int>("Payloads", 0xB7C);//Int
@@ -897,7 +897,7 @@ namespace CFSUIPC
 
         private double ConvertMetres2Feet(double metres)
         {
-            return Convert.ToInt32(Convert.ToDouble(metres) * 3.2808398950131);
+            return Convert.ToInt32(metres * 3.2808398950131);
         }
 
 
@@ -955,7 +955,7 @@ namespace CFSUIPC
                 FSUIPCConnection.Process("WritePos");
                 // The offset holds knots times 128, so 32000 becomes 250 kt. True airspeed uses
                 // the same scale.
-                AirpeedKnots = indicatedAirspeed.Value/128.0; // KNOTS
+                AirspeedKnots = indicatedAirspeed.Value/128.0; // KNOTS
                 GroundSpeedKnots = (groundSpeed.Value / 65536.0 * 3600 * 0.000539957);
                 TrueAirspeed = trueAirspeed.Value / 128.0; //True AIRSPEED
                 FSTime = new DateTime();
@@ -1015,8 +1015,7 @@ namespace CFSUIPC
                 AircraftName = aircraftName.Value;
                 AircraftType = aircraftType.Value;
                 
-                string aircraftAirFile = aircraftAIRfile.Value ;
-                    AircraftAIRFile = aircraftAirFile;
+                AircraftAIRFile = aircraftAIRfile.Value;
 
                 Compass = compass.Value;
                 HasCrashed = (crashed.Value == 0) ? false : true;
@@ -1028,13 +1027,13 @@ namespace CFSUIPC
                 // The altitude offset is 64 bits with whole metres in the high word, so taking
                 // element 1 keeps whole metres and drops the fraction. For example, a high word of
                 // 1000 gives 3281 ft.
-                int[] acuracy = long2doubleInt(airplaneAltitude1.Value);
-                Altitude = ConvertMetres2Feet(acuracy[1]);
+                int[] halves = long2doubleInt(airplaneAltitude1.Value);
+                Altitude = ConvertMetres2Feet(halves[1]);
                 // The radio altitude is unsigned 16.16 fixed point metres, so the low word divided
                 // by 65536 gives whole metres. For example, 0x00640000 gives 100 m, which is 328
                 // ft.
-                acuracy = long2doubleInt(radioAltitude.Value);
-                RadioAltitude = ConvertMetres2Feet(acuracy[0] / 65536);
+                halves = long2doubleInt(radioAltitude.Value);
+                RadioAltitude = ConvertMetres2Feet(halves[0] / 65536);
                 // planeDatum is latched from the radio altitude only while the on-ground flag is
                 // 1, so Agl is height above the reading taken at the last ground contact. For
                 // example, a datum of 5 ft and a reading of 1005 ft give an Agl of 1000. Before
@@ -1052,17 +1051,17 @@ namespace CFSUIPC
                 FuelWeight = ConvertWeight(fuelWeight.Value);
                 // Tank levels are fractions scaled by 2^23, so 8388608 is full and 4194304 is
                 // half.
-                FuelCentreLevel = fuelCentreLevel.Value / (double)8388608.0;
-                FuelCentreLevel2 = fuelCentreLevel2.Value / (double)8388608.0;
-                FuelCentreLevel3 = fuelCentreLevel3.Value / (double)8388608.0;
-                FuelExternalLevel1 = fuelExternalevel1.Value / (double)8388608.0;
-                FuelExternalLevel2 = fuelExternalLevel2.Value  / (double)8388608.0;
-                FuelLeftAuxLevel = fuelLeftAuxLevel.Value / (double)8388608.0;
-                FuelLeftMainLevel = fuelLeftMainLevel.Value / (double)8388608.0;
-                FuelLeftTipLevel = fuelLeftTipLevel.Value / (double)8388608.0;
-                FuelRightAuxLevel = fuelRightAuxLevel.Value / (double)8388608.0;
-                FuelRightMainLevel = fuelRightMainLevel.Value / (double)8388608.0;
-                FuelRightTipLevel = fuelRightTipLevel.Value / (double)8388608.0;
+                FuelCentreLevel = fuelCentreLevel.Value / 8388608.0;
+                FuelCentreLevel2 = fuelCentreLevel2.Value / 8388608.0;
+                FuelCentreLevel3 = fuelCentreLevel3.Value / 8388608.0;
+                FuelExternalLevel1 = fuelExternalLevel1.Value / 8388608.0;
+                FuelExternalLevel2 = fuelExternalLevel2.Value  / 8388608.0;
+                FuelLeftAuxLevel = fuelLeftAuxLevel.Value / 8388608.0;
+                FuelLeftMainLevel = fuelLeftMainLevel.Value / 8388608.0;
+                FuelLeftTipLevel = fuelLeftTipLevel.Value / 8388608.0;
+                FuelRightAuxLevel = fuelRightAuxLevel.Value / 8388608.0;
+                FuelRightMainLevel = fuelRightMainLevel.Value / 8388608.0;
+                FuelRightTipLevel = fuelRightTipLevel.Value / 8388608.0;
                 // This must follow the level assignments above, which it reads.
                 FuelTotalGallons = ComputeFuelTotalGallons();
                 Eng1FF = eng1FF.Value;
@@ -1124,7 +1123,7 @@ namespace CFSUIPC
             }
             catch (Exception e)
             {
-                StatusDisplay = e.Message; ;
+                StatusDisplay = e.Message;
                 IsConnected = false;
             }
         }
@@ -1151,7 +1150,7 @@ namespace CFSUIPC
             FuelTotalCapacity = (FuelCentreCapacity + FuelCentreCapacity2 + FuelCentreCapacity3 + FuelLeftMainCapacity + FuelExternalCapacity1 + FuelExternalCapacity2 + FuelLeftAuxCapacity + FuelLeftTipCapacity + FuelRightAuxCapacity + FuelRightMainCapacity + FuelRightTipCapacity);
            
             // Each design speed is scaled by 0.592484, so a raw 200 gives about 118.5.
-            DesignSpeedVS0 = designSpeedVSO.Value * 0.592484 ;
+            DesignSpeedVS0 = designSpeedVS0.Value * 0.592484 ;
             DesignSpeedVS1 = designSpeedVS1.Value * 0.592484 ;
             DesignSpeedVC = designSpeedVC.Value * 0.592484 ;
             
@@ -1279,9 +1278,9 @@ namespace CFSUIPC
             // 2, the day of year as Int16 in bytes 3 to 4, and the year as Int32 in bytes 5 to 8,
             // all in host byte order. Byte 9 stays 0.
             byte[] DateTimeArray = new byte[] { Convert.ToByte(utc.Hour), Convert.ToByte(utc.Minute), Convert.ToByte(utc.Second),0,0,0,0,0,0,0};
-            byte[] dayofthyear = BitConverter.GetBytes(Convert.ToInt16(utc.DayOfYear));
-            Array.Copy(dayofthyear, 0, DateTimeArray, 3, 2);
-            byte[] ccyear = BitConverter.GetBytes(Convert.ToInt32(utc.Year));
+            byte[] dayOfYear = BitConverter.GetBytes(Convert.ToInt16(utc.DayOfYear));
+            Array.Copy(dayOfYear, 0, DateTimeArray, 3, 2);
+            byte[] ccyear = BitConverter.GetBytes(utc.Year);
             Array.Copy(ccyear, 0, DateTimeArray, 5, 4);
 
             // The first Process refreshes the group. SetValue then queues the new bytes, and the
@@ -1332,7 +1331,6 @@ namespace CFSUIPC
         {
             //takes 'true' as  255 as input and writes that to the simulator.  'False' takes a 0 and writes it.
             //fairly self explained, as we are just writing something to the simulator.
-  ;
             FailureFlaps.Value = active ? (byte)255 : (byte)0;
             FSUIPCConnection.Process("FailureFlaps");
         }
@@ -1361,7 +1359,7 @@ namespace CFSUIPC
         public void WriteFuelLevel(double level)
         {
             int value = (int)(level * 8388608.0);
-            foreach (Offset<int> tank in new[] { fuelCentreLevel, fuelCentreLevel2, fuelCentreLevel3, fuelExternalevel1, fuelExternalLevel2,
+            foreach (Offset<int> tank in new[] { fuelCentreLevel, fuelCentreLevel2, fuelCentreLevel3, fuelExternalLevel1, fuelExternalLevel2,
                 fuelLeftAuxLevel, fuelLeftMainLevel, fuelLeftTipLevel, fuelRightAuxLevel, fuelRightMainLevel, fuelRightTipLevel })
             {
                 tank.Value = value;
